@@ -49,8 +49,6 @@ namespace Portal
         #region interface
 
 
-        public Portal(IntPtr _Instance) : base(_Instance) { }
-
         public static bool Create(ref Portal portal, string name)
         {
             IntPtr pInstance = PORTAL_CreateInstance(name);

@@ -6,7 +6,7 @@ namespace Portal
 	/// <summary>
     /// C# wrapper around a portal.dll portal instance
 	/// </summary>
-    public class Portal : Peru.BaseObject
+    public partial class Portal : Peru.BaseObject
 	{
         [DllImport("portal.dll", EntryPoint = "PORTAL_PortalGetName", ExactSpelling = true, CallingConvention=CallingConvention.StdCall)]
         private static extern IntPtr PORTAL_PortalGetName(IntPtr instance);

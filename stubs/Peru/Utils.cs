@@ -1,0 +1,31 @@
+// Stand-in for the maker's Peru base library (not available here): conversions that the wrappers share.
+namespace Peru
+{
+    public static class Utils
+    {
+        private static readonly global::System.DateTime Epoch = new global::System.DateTime(1970, 1, 1, 0, 0, 0, global::System.DateTimeKind.Utc);
+
+        /// Peru times are milliseconds since 1970-01-01 UTC.
+        public static global::System.DateTime getDateTimeFromPeruTime(long time)
+        {
+            return Epoch.AddMilliseconds(time).ToLocalTime();
+        }
+    }
+
+    public static class String
+    {
+        /// Copies a UTF-16 string that a native library handed over and frees it.
+        public static string getString(global::System.IntPtr ptr)
+        {
+            string text = global::System.Runtime.InteropServices.Marshal.PtrToStringUni(ptr);
+            global::System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
+            return text;
+        }
+    }
+
+    /// A file system that a native library serves.
+    public class FileSystem : BaseObject
+    {
+        public FileSystem(global::System.IntPtr instance) : base(instance) { }
+    }
+}
