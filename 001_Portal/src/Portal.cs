@@ -163,7 +163,7 @@ namespace Portal
 		{
 			// Recovers the Portal from the IUnknown pointer registered in the constructor. It
 			// throws if the pointer does not wrap a Portal.
-			Portal pObj = (Portal)Marshal.GetTypedObjectForIUnknown(pUserData, typeof(Portal));
+			Portal pObj = (Portal)Marshal.GetObjectForIUnknown(pUserData);
 			return pObj.PORTAL_Callback(pData);
 		}
 		

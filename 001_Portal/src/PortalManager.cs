@@ -87,8 +87,9 @@ namespace Portal
 		/// </summary>
 		private static Portal createExplicitPortal(IntPtr instance)
 		{
-			// The handle is passed on unchecked, so a zero handle from a failed create still
-			// reaches every type check and then the fallback.
+			// A failed create gives a zero handle; the last error tells why.
+			if (instance == IntPtr.Zero)
+				return null;
 			if (PORTAL_FreeDB_isFreeDBPortal(instance) == Types.PORTAL_TRUE)
 				return new global::Portal.FreeDB.FreeDB(instance);
 			if (PORTAL_Discogs_isDiscogsPortal(instance) == Types.PORTAL_TRUE)
@@ -121,7 +122,7 @@ namespace Portal
 		}
 		
 		/// <summary>
-		/// Whatever the native create returns is wrapped directly, with no check for a zero handle.
+		/// Null when the native create fails.
 		/// </summary>
 		public static Portal CreatePortal(int index)
 		{

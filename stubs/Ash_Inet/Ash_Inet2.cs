@@ -1,0 +1,134 @@
+// Stand-in for the maker's online services (Ash_Inet, not available here): no menu items, no network, not the full version.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Tests")]
+
+namespace Ash_Inet
+{
+    public static class Ash_Inet2
+    {
+        public enum AinetMenuType
+        {
+            AinetMenuSettings,
+            AinetMenuHelp,
+            AinetMenuOther
+        }
+
+        /// 0 marks a separator in a menu.
+        public enum AinetMenuID
+        {
+            MI_Separator = 0,
+            MI_CrashReport,
+            MI_BuyNow,
+            MI_LicenseWindow
+        }
+
+        public enum AinetResult
+        {
+            AIR_Done = 0,
+            AIR_QuitProgram
+        }
+
+        private static readonly List<string> s_ProblemReportFiles = new List<string>();
+        private static bool s_FullVersion;
+
+        internal static string ProductLang { get; private set; }
+
+        public static void ainet_SetProductLang(string langId)
+        {
+            ProductLang = langId;
+        }
+
+        /// The files of the problem report being put together.
+        internal static string[] ProblemReportFiles
+        {
+            get { lock (s_ProblemReportFiles) return s_ProblemReportFiles.ToArray(); }
+        }
+
+        public static void ainet_ProblemReportClearFiles()
+        {
+            lock (s_ProblemReportFiles)
+                s_ProblemReportFiles.Clear();
+        }
+
+        public static void ainet_ProblemReportAddFile(string file)
+        {
+            lock (s_ProblemReportFiles)
+                s_ProblemReportFiles.Add(file);
+        }
+
+        /// There is no report service here: the collected files stay where they are.
+        public static void ainet_ProblemReportSend(IntPtr hwnd)
+        {
+        }
+
+        /// 1 for the full (paid) version; this stand-in answers 0, the trial.
+        public static int ainet_RegistrationManagerIsFullVersion()
+        {
+            return s_FullVersion ? 1 : 0;
+        }
+
+        /// For tests only.
+        internal static void SetFullVersionForTest(bool fullVersion)
+        {
+            s_FullVersion = fullVersion;
+        }
+
+        public static int ainet_GetMenuItemsCount(AinetMenuType type)
+        {
+            return 0;
+        }
+
+        public static AinetMenuID ainet_GetMenuItemsID(AinetMenuType type, int index)
+        {
+            throw new ArgumentOutOfRangeException("index");
+        }
+
+        public static IntPtr ainet_GetMenuItemsText(AinetMenuType type, int index)
+        {
+            throw new ArgumentOutOfRangeException("index");
+        }
+
+        public static IntPtr ainet_GetMenuItemsImagePNG(AinetMenuType type, int index)
+        {
+            throw new ArgumentOutOfRangeException("index");
+        }
+
+        public static void ainet_FreeWideString(IntPtr text)
+        {
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(text);
+        }
+
+        /// No menu item has an action here.
+        public static AinetResult ainet_ProcessMenuItem(IntPtr hwnd, int menuId)
+        {
+            return AinetResult.AIR_Done;
+        }
+    }
+
+    public static class AshInetManager
+    {
+        /// There is no shop or web site here: nothing is opened.
+        public static void OpenWebTargetInBrowser2(string target, string posParam)
+        {
+        }
+
+        public static string MenuItemsGetText(Ash_Inet2.AinetMenuID id)
+        {
+            switch (id)
+            {
+                case Ash_Inet2.AinetMenuID.MI_CrashReport: return "Send problem report...";
+                case Ash_Inet2.AinetMenuID.MI_BuyNow: return "Buy full version";
+                case Ash_Inet2.AinetMenuID.MI_LicenseWindow: return "License...";
+                default: return "";
+            }
+        }
+
+        /// Analytics record nothing.
+        public static void AnalyticsManagerStartFeature(string featureKey)
+        {
+        }
+    }
+}
