@@ -9,7 +9,6 @@ using Common;
 using MovieStudio.Interop;
 using Ash_Lang2.Interop;
 using Adav2.Interop;
-using Portal.Interop;
 using Ash_Inet;
 using LangID2.Interop;
 using System.Windows.Threading;
@@ -88,8 +87,8 @@ namespace MovieShrinkBurn
             // setCurrentLanguage.
             doOnStartup();
 
-            // The flag is true for any version state below Release.
-            MovieStudio.Interop.Moviestudio.Instance.InitGUI(Codeman.ApplicationName, Codeman.ProductNumber, Codeman.UpdateVersionShort, (Codeman.VersionState < VersionStateType.Release), Codeman.WindowsRegistryKey, AshLangManager.CurrentLanguage.FullID);
+            // The flag is true for any version state below Stable.
+            MovieStudio.Interop.Moviestudio.Instance.InitGUI(Codeman.ApplicationName, Codeman.ProductNumber, Codeman.UpdateVersionShort, (Codeman.VersionState < Codeman.VersionStates.Stable), Codeman.WindowsRegistryKey, AshLangManager.CurrentLanguage.FullID);
 
             //check graphics (currently C++ code)
             if (!MovieStudio.Interop.Moviestudio.Instance.Check3DDevice())

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Common.Classes;
 using Common.Logging.Classes;
 using MovieShrinkBurn.Classes;
 using MovieShrinkBurn.Controls;
@@ -246,8 +245,8 @@ namespace MovieShrinkBurn
 
 				// The result also depends on the selected menu theme and title menu, not only on
 				// the movies.
-				this.qualityDvd4_7.Value = calc.GetDVDQuality(VideoEncoder.DVDMediaSize.DVD_Single_Layer);
-				this.qualityDvd8_5.Value = calc.GetDVDQuality(VideoEncoder.DVDMediaSize.DVD_Double_Layer);
+				this.qualityDvd4_7.Value = calc.GetDVDQuality(VideoEncoder.DVDMediaSize.DVDSize);
+				this.qualityDvd8_5.Value = calc.GetDVDQuality(VideoEncoder.DVDMediaSize.DLDVDSize);
 				// true gives 720p, false gives 1080p.
 				this.qualityBluray_720.Value = calc.GetBlurayQuality(true);
 				this.qualityBluray_1080.Value = calc.GetBlurayQuality(false);
@@ -391,9 +390,9 @@ namespace MovieShrinkBurn
 		{
 			System.Windows.Forms.FolderBrowserDialog fChooser = new System.Windows.Forms.FolderBrowserDialog();
 
-			// The stored value is the URI string written below, not a native path.
+			// The stored value is the URI string written below; the dialog gets it as a native path.
 			Uri lastDir = new Uri(utils.GetRegistryStringValue(GlobalDefines.REG_LAST_ADD_FOLDER, ""));
-			fChooser.SelectedPath = lastDir.ToString();
+			fChooser.SelectedPath = Pathes.UriToNativePath(lastDir);
 
 			fChooser.ShowNewFolderButton = false;
 			fChooser.Description = Lang._("MovieShrinkBurn.ContentPage.SelectFolder", "Select folder");

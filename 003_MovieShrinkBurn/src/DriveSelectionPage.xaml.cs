@@ -6,21 +6,18 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Threading;
 using Common;
-using Common.Controls;
 using MovieShrinkBurn.Classes.Adav;
 using System.IO;
-using Common.Controls.ThemedMessageBox;
 using Ash_Lang2.Interop;
 using Adav2.Interop;
 using MovieShrinkBurn.Classes;
 using MovieShrinkBurn.Controls.Dialog;
 using Peru;
-using Peru.Interop;
 using Adav2.Interop.Types;
 using Common.Logging.Interfaces;
 using Common.Logging;
 using Common.Logging.Classes;
-using Adav2.Interop.ADAV;
+using static Adav2.Interop.ADAV;
 
 namespace MovieShrinkBurn
 {
@@ -234,22 +231,21 @@ namespace MovieShrinkBurn
             MediumType mediumType = disc.MediumType;
 			if (AppInfo.Instance.MSBObject.IsBurnDvd)
 			{
-				// In DVD mode, CD and single-layer DVD media are all calculated with the 4.7 GB
-				// size.
-				if (mediumType == MediumType.Cdr700 || mediumType == MediumType.Cdrw700 || mediumType == MediumType.Dvdr4 || mediumType == MediumType.Dvdrw4)
+				// In DVD mode, single-layer DVD media are all calculated with the 4.7 GB size.
+				if (mediumType == MediumType.ADAV_MDT_DVD_R || mediumType == MediumType.ADAV_MDT_DVD_RW || mediumType == MediumType.ADAV_MDT_DVD_RAM || mediumType == MediumType.ADAV_MDT_DVD_PLUS_R || mediumType == MediumType.ADAV_MDT_DVD_PLUS_RW)
 				{
-					quality = discCalc.GetDVDQuality(MovieStudio.Interop.Video.VideoEncoder.DVDMediaSize.dvd47GB);
+					quality = discCalc.GetDVDQuality(MovieStudio.Interop.Video.VideoEncoder.DVDMediaSize.DVDSize);
 				}
-				if (mediumType == MediumType.Dvdr8 || mediumType == MediumType.Dvdrw8)
+				if (mediumType == MediumType.ADAV_MDT_DVD_R_DL || mediumType == MediumType.ADAV_MDT_DVD_RW_DL || mediumType == MediumType.ADAV_MDT_DVD_PLUS_R_DL || mediumType == MediumType.ADAV_MDT_DVD_PLUS_RW_DL)
 				{
-					quality = discCalc.GetDVDQuality(MovieStudio.Interop.Video.VideoEncoder.DVDMediaSize.dvd85GB);
+					quality = discCalc.GetDVDQuality(MovieStudio.Interop.Video.VideoEncoder.DVDMediaSize.DLDVDSize);
 				}
 			}
 			else
 			{
                 // In Blu-ray mode only 25 GB media are calculated, and only when a profile is set;
                 // AvcHD profiles pass true to the calculator.
-                if (mediumType == MediumType.Bd25 || mediumType == MediumType.Bdre25)
+                if (mediumType == MediumType.ADAV_MDT_BD_R || mediumType == MediumType.ADAV_MDT_BD_RE)
                 {
                     FormatProfile _profile = AppInfo.Instance.MSBObject.Profile;
                     if (_profile != null)

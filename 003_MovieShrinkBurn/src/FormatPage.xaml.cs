@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Common;
 using MovieShrinkBurn.Classes;
 using System.Collections.ObjectModel;
-using MovieShrinkBurn.Classes.Profile;
 using MovieShrinkBurn.Controls.Dialog;
 using Ash_Lang2.Interop;
 using Common.Logging.Classes;
@@ -25,8 +24,8 @@ namespace MovieShrinkBurn
         private FormatFactory m_ProfileFactory = null;
 
         /// <summary>
-        /// Copied to MSBObject.IsBurnDvd in OnLeave. Only the DVD and VideoCD subtypes change it in
-        /// Format_SelectionChanged.
+        /// Copied to MSBObject.IsBurnDvd in OnLeave. Format_SelectionChanged sets it for every
+        /// format: true for the DVD disc subtype.
         /// </summary>
         private bool m_IsBurnDvd = false;
 
@@ -106,16 +105,21 @@ namespace MovieShrinkBurn
             return bResult;
         }
 
+        /// <summary>
+        /// Builds the portal, sets the OAuth scope, client id, secret and callback, then logs in
+        /// with no owner window handle. An unexpected portal type throws instead of returning
+        /// false.
+        /// </summary>
         private bool loginYoutube()
         {
             // Throws when the portal manager returns no portal of this type. Every parameter must
             // be set before Login.
             Portal.Youtube.Youtube portal = Portal.PortalManager.CreatePortalByName("youtube") as Portal.Youtube.Youtube;
             if (portal == null) throw new Exception("unknown portal string: youtube");
-            portal.SetParam(Portal.Types.Param.SCOPE, GlobalDefines.YOUTUBE_OAUTH_SCOPE);
-            portal.SetParam(Portal.Types.Param.CLIENT_ID, GlobalDefines.YOUTUBE_CLIENT_ID);
-            portal.SetParam(Portal.Types.Param.CLIENT_SECRET, GlobalDefines.YOUTUBE_CLIENT_SECRET);
-            portal.SetParam(Portal.Types.Param.CALLBACK_URI, GlobalDefines.YOUTUBE_CALLBACK_URI);
+            portal.SetParam(Portal.Types.Param.ParamOAuthParamScope, GlobalDefines.YOUTUBE_OAUTH_SCOPE);
+            portal.SetParam(Portal.Types.Param.ParamOAuthClientID, GlobalDefines.YOUTUBE_CLIENT_ID);
+            portal.SetParam(Portal.Types.Param.ParamOAuthClientSecret, GlobalDefines.YOUTUBE_CLIENT_SECRET);
+            portal.SetParam(Portal.Types.Param.ParamOAuthParamCallbackURL, GlobalDefines.YOUTUBE_CALLBACK_URI);
             bool bRetCode = false;
 
             bRetCode = portal.Login(IntPtr.Zero);
@@ -128,10 +132,10 @@ namespace MovieShrinkBurn
             // Same sequence as loginYoutube, using the Dailymotion settings.
             Portal.Dailymotion.Dailymotion portal = Portal.PortalManager.CreatePortalByName("dailymotion") as Portal.Dailymotion.Dailymotion;
             if (portal == null) throw new Exception("unknown portal string: dailymotion");
-            portal.SetParam(Portal.Types.Param.SCOPE, GlobalDefines.DAILYMOTION_OAUTH_SCOPE);
-            portal.SetParam(Portal.Types.Param.CLIENT_ID, GlobalDefines.DAILYMOTION_CLIENT_ID);
-            portal.SetParam(Portal.Types.Param.CLIENT_SECRET, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
-            portal.SetParam(Portal.Types.Param.CALLBACK_URI, GlobalDefines.DAILYMOTION_CALLBACK_URI);
+            portal.SetParam(Portal.Types.Param.ParamOAuthParamScope, GlobalDefines.DAILYMOTION_OAUTH_SCOPE);
+            portal.SetParam(Portal.Types.Param.ParamOAuthClientID, GlobalDefines.DAILYMOTION_CLIENT_ID);
+            portal.SetParam(Portal.Types.Param.ParamOAuthClientSecret, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
+            portal.SetParam(Portal.Types.Param.ParamOAuthParamCallbackURL, GlobalDefines.DAILYMOTION_CALLBACK_URI);
             bool bRetCode = false;
 
             bRetCode = portal.Login(IntPtr.Zero);
@@ -144,6 +148,10 @@ namespace MovieShrinkBurn
             get { return GlobalDefines.HelpIDFormatPage; }
         }
 
+        /// <summary>
+        /// After a forward leave, a portal upload format (non-empty "portaluploaderkey") skips one
+        /// page. The wizard's current page is moved to the skipped page so its Next can be read.
+        /// </summary>
         public IWizardPage Next
         {
             get
@@ -267,14 +275,7 @@ namespace MovieShrinkBurn
                     // CanLeavePage without another click.
                     m_ProfileBaseControl.SelectProfileIndex(0);
 
-                    if (m_SelectedFormat.Format.MediaFormatSubType == MovieStudio.Interop.Profile.MediaFormat.MediaFormatSubTypeEnum.DVD)
-                    {
-                        m_IsBurnDvd = true;
-                    }
-                    if (m_SelectedFormat.Format.MediaFormatSubType == MovieStudio.Interop.Profile.MediaFormat.MediaFormatSubTypeEnum.VideoCD)
-                    {
-                        m_IsBurnDvd = false;
-                    }
+                    m_IsBurnDvd = m_SelectedFormat.Format.MediaFormatSubType == MovieStudio.Interop.Profile.MediaFormat.MediaFormatSubTypeEnum.Mp2Ac3Disc;
 
 
                     // Written now rather than in OnLeave, so that CanLeavePage reads the upload

@@ -1,5 +1,5 @@
 using Ash_Inet;
-using Codeman;
+using static MovieShrinkBurn.Codeman;
 using Common.Logging.Interfaces;
 using System;
 using System.Windows;

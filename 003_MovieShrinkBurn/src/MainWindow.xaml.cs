@@ -151,7 +151,7 @@ namespace MovieShrinkBurn
 			if (MainWindow.GetVersionFeatures() != VersionFeatures.FULL)
 				WizardTitleCtrl.BuyNowButtonVisible = true;
 
-			this.WizardTitleCtrl.BuyNowButtonText = Ash_Inet.AshInetManager.MenuItemsGetText(Ash_Inet.Ash_Inet2.AinetMenuID.AinetMenuBuyFullVersion);
+			this.WizardTitleCtrl.BuyNowButtonText = Ash_Inet.AshInetManager.MenuItemsGetText(Ash_Inet.Ash_Inet2.AinetMenuID.MI_BuyNow);
 
 			this.Title = Codeman.ApplicationName;
 
@@ -364,9 +364,9 @@ namespace MovieShrinkBurn
 					WindowInteropHelper window = new WindowInteropHelper(AppInfo.Instance.MainWindow);
 					IntPtr handle = window.EnsureHandle();
 
-					// If the library reports AinetTaskResultExit, the application shuts down
+					// If the library reports AIR_QuitProgram, the application shuts down
 					// directly without going through CloseApp.
-					if (Ash_Inet.Ash_Inet2.ainet_ProcessMenuItem(handle, ((int)command - (int)GlobalDefines.ainetprefix)) == Ash_Inet.Ash_Inet2.AinetResult.AinetTaskResultExit)
+					if (Ash_Inet.Ash_Inet2.ainet_ProcessMenuItem(handle, ((int)command - (int)GlobalDefines.ainetprefix)) == Ash_Inet.Ash_Inet2.AinetResult.AIR_QuitProgram)
 					{
 						System.Windows.Application.Current.Shutdown();
 					}

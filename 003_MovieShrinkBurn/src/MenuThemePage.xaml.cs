@@ -4,11 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Common;
 using Common.Logging.Interfaces;
-using Ash_Inet2.Interop;
 using Ash_Lang2.Interop;
 using Adav2.Interop;
-using Portal.Interop;
-using Peru.Interop;
 using MovieShrinkBurn.Classes;
 using MovieStudio.Interop.Video;
 using MovieStudio.Interop.ItemData;
@@ -374,6 +371,8 @@ namespace MovieShrinkBurn {
             this.discTitleTextBox.TextChanged -= this.m_textChangedEventHandler;
 
             AppInfo.Instance.MSBObject.BurningData.SelectedMenuTheme = this.m_SelectedItem;
+            // CanLeavePage stopped the title timer, so the typed title is taken over here.
+            AppInfo.Instance.MSBObject.BurningData.DiscTitleMenu = this.discTitleTextBox.Text;
 
             if(this.m_SelectedItem != null) {
                 log.Info("SelectedMenuTheme: " + this.m_SelectedItem.TextOriginal);

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using MovieShrinkBurn.Classes;
-using MovieShrinkBurn.Enumerations.Categories;
+using static MovieShrinkBurn.Enumerations.Categories;
 
 using MovieStudio.Interop.Profile;
 
@@ -18,7 +18,7 @@ namespace MovieShrinkBurn {
 
         private FormatProfile m_selectedProfile;
         private Category m_category;
-        private MediaFormat m_Format;
+        private MovieStudio.Interop.Profile.MediaFormat m_Format;
 
         private ObservableCollection<FormatProfile> m_Profiles = new ObservableCollection<FormatProfile>();
 
@@ -29,7 +29,7 @@ namespace MovieShrinkBurn {
         /// <summary>
         /// Starts with no selection. Entries arrive later through AddProfile.
         /// </summary>
-        public ProfileBaseControl(MediaFormat format, Category category) {
+        public ProfileBaseControl(MovieStudio.Interop.Profile.MediaFormat format, Category category) {
             this.InitializeComponent();
 
             this.profileListBox.ItemsSource = m_Profiles;

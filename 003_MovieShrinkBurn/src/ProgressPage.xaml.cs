@@ -7,18 +7,16 @@ using System.Windows.Threading;
 using System.Windows.Markup;
 using Ash_Lang2.Interop;
 using Ash_Inet;
-using Ash_Inet.AnalyticsSpecification;
 using MovieShrinkBurn.Classes;
 using MovieShrinkBurn.Interfaces;
 using MovieShrinkBurn.Enumerations;
-using MovieShrinkBurn.Enumerations.Categories;
+using static MovieShrinkBurn.Enumerations.Categories;
 using MovieShrinkBurn.Controls.Dialog;
 using Common;
 using Common.Logging;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
 using Peru;
-using Portal.Interop;
 using Adav2.Interop;
 
 namespace MovieShrinkBurn
@@ -47,7 +45,7 @@ namespace MovieShrinkBurn
         private IProgressProject m_ProgressProject = null;
         private EventHandler m_IndexPriorityChangedCallback = null;
         private CancelEventHandler mainWindowClosing;
-        private String m_PageTitle = ""; //Title on TitleControl
+        private string m_PageTitle = ""; //Title on TitleControl
 
           /********************************************************************
         * properties
@@ -291,7 +289,7 @@ namespace MovieShrinkBurn
                 }
                 else
                 {
-                    log.Error(String.Format("Unknown format '{0}' for disc project", AppInfo.Instance.MSBObject.Format.Text));
+                    log.Error(string.Format("Unknown format '{0}' for disc project", AppInfo.Instance.MSBObject.Format.Text));
                 }
             }
             else if (AppInfo.Instance.MSBObject.Category == MovieShrinkBurn.Enumerations.Categories.Category.msb_Devices)
@@ -314,7 +312,7 @@ namespace MovieShrinkBurn
                 }
                 else
                 {
-                    log.Error(String.Format("Unknown format '{0}' for device project", AppInfo.Instance.MSBObject.Format.Text));
+                    log.Error(string.Format("Unknown format '{0}' for device project", AppInfo.Instance.MSBObject.Format.Text));
                 }
             }
             else if (AppInfo.Instance.MSBObject.Category == MovieShrinkBurn.Enumerations.Categories.Category.msb_Upload)
@@ -341,7 +339,7 @@ namespace MovieShrinkBurn
                 }
                 else
                 {
-                    log.Error(String.Format("Unknown format '{0}' for upload project", AppInfo.Instance.MSBObject.Format.Text));
+                    log.Error(string.Format("Unknown format '{0}' for upload project", AppInfo.Instance.MSBObject.Format.Text));
                 }
             }
             else if (AppInfo.Instance.MSBObject.Category == MovieShrinkBurn.Enumerations.Categories.Category.msb_Convert)
@@ -368,7 +366,7 @@ namespace MovieShrinkBurn
                 }
                 else
                 {
-                    log.Error(String.Format("Unknown format '{0}' for convert project", AppInfo.Instance.MSBObject.Format.Text));
+                    log.Error(string.Format("Unknown format '{0}' for convert project", AppInfo.Instance.MSBObject.Format.Text));
                 }
             }
 
@@ -423,7 +421,7 @@ namespace MovieShrinkBurn
                 {
                     case UploadType.msb_upload_YouTube:
                     case UploadType.msb_upload_Dailymotion:
-                        Classes.ProgressUploadProject progress = new Classes.ProgressUploadProject(portalUploaderKey,
+                        Classes.ProgressUploadItem progress = new Classes.ProgressUploadItem(portalUploaderKey,
                                                                                                     AppInfo.Instance.MSBObject.MovieItemList, this.m_ProgressList,
                                                                                                     AppInfo.Instance.MSBObject.Profile,
                                                                                                     AppInfo.Instance.MSBObject.TargetUri);
@@ -570,7 +568,7 @@ namespace MovieShrinkBurn
         * implement INotifyPropertyChanged
         * *****************************************************************/
         public event PropertyChangedEventHandler PropertyChanged;
-        private void OnPropertyChanged(String name)
+        private void OnPropertyChanged(string name)
         {
             if (PropertyChanged != null)
             {

@@ -7,7 +7,7 @@ using Ash_Lang2.Interop;
 using Common;
 
 using MovieShrinkBurn.Classes;
-using MovieShrinkBurn.Enumerations.Categories;
+using static MovieShrinkBurn.Enumerations.Categories;
 
 namespace MovieShrinkBurn
 {

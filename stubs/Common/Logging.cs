@@ -58,7 +58,7 @@ namespace Common.Logging.Classes
         /// Logging never stops the program: a log that cannot be written is skipped.
         private void Write(string level, string source, string text)
         {
-            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level.PadRight(9) + source + ": " + text + Environment.NewLine;
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level.PadRight(10) + source + ": " + text + Environment.NewLine;
             lock (m_Lock)
             {
                 try

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 
-using Adav.Interop;
 using Ash_Lang2.Interop;
 using MovieStudio.Interop.Profile;
 
-using MovieShrinkBurn.Enumerations.Categories;
+using static MovieShrinkBurn.Enumerations.Categories;
 
 namespace MovieShrinkBurn.Classes {
     public class FormatFactory {
@@ -38,7 +37,7 @@ namespace MovieShrinkBurn.Classes {
             }
         }
 
-        public ProfileBaseControl GetProfileControl(MediaFormat format) {
+        public ProfileBaseControl GetProfileControl(MovieStudio.Interop.Profile.MediaFormat format) {
 
             if (format == null) {
                 return null;

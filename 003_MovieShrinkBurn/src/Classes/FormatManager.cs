@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using MovieShrinkBurn.Classes;
-using Peru.Licensing;
 using MovieStudio.Interop.Profile;
 using System.Collections.ObjectModel;
 using Peru;
@@ -26,7 +25,7 @@ namespace MovieShrinkBurn.Classes
     ObservableCollection<MediaFormat> m_ConvertFormats = new ObservableCollection<MediaFormat>();
     public FormatManager()
     {
-      Peru.Uri ProfilePath = Classes.AppInfo.Instance.ProfileBasePath;
+      Peru.Uri ProfilePath = AppInfo.Instance.ProfileBasePath;
 
       using (MediaFormats formats = new MediaFormats(ProfilePath))
       {

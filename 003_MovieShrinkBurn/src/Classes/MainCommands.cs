@@ -10,6 +10,7 @@ namespace MovieShrinkBurn.Classes
     settings = 4,
     exitprogram = 8,
     language = 16,
-    helpabout = 18
+    helpabout = 18,
+    helpsendadavlog = 32
   }
 }

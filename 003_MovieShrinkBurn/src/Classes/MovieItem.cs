@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Media.Imaging;
-using MovieShrinkBurn.Enumerations.MessageBox;
 using System.Windows.Media;
 using System.Windows;
-using MovieShrinkBurn.Style.ContentPage;
 using System.ComponentModel;
 using Common.Logging.Classes;
 

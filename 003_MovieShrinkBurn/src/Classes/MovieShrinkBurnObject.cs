@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
-using Adav.Interop;
 using MovieShrinkBurn.Classes.Adav;
-using MovieShrinkBurn.Enumerations.Categories;
+using static MovieShrinkBurn.Enumerations.Categories;
 using MovieStudio.Interop;
 using MovieStudio.Interop.Profile;
 using Peru;
@@ -20,7 +19,7 @@ namespace MovieShrinkBurn.Classes {
         #region class members
 
         private Category m_Category;
-        private MediaFormat m_Format;
+        private MovieStudio.Interop.Profile.MediaFormat m_Format;
         private FormatProfile m_Profile;
         private Peru.Uri m_TargetUri;
         private BurningData m_burningData;
@@ -80,7 +79,7 @@ namespace MovieShrinkBurn.Classes {
             set { m_Category = value; }
         }
 
-        public MediaFormat Format {
+        public MovieStudio.Interop.Profile.MediaFormat Format {
             get { return m_Format; }
             set { m_Format = value; }
         }

@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using MovieShrinkBurn.Enumerations.EncoderPhases;
+using static MovieShrinkBurn.Enumerations.EncoderPhases;
 using System.Windows.Media.Imaging;
 using MovieShrinkBurn.Interfaces;
 
 namespace MovieShrinkBurn.Classes
 {
+	/// <summary>
+	/// Progress row for one movie. It exposes encode progress, a preview picture, the phase and the
+	/// priority for binding, and runs the conversion through VideoEncoder.
+	/// </summary>
 	public class ProgressBaseItem : IProgressBaseItem, INotifyPropertyChanged
 	{
 		/// <summary>
@@ -18,6 +22,9 @@ namespace MovieShrinkBurn.Classes
 		public delegate bool ProgressAbortHandler();
 		public event ProgressAbortHandler IsProgressAbort;
 
+		/// <summary>
+		/// Protected so that UploadItem can blend it with upload progress.
+		/// </summary>
 		protected double m_Progress;
 		/// <summary>
 		/// Starts as "Active"; RunFinish moves it to "Finishing".
@@ -56,6 +63,9 @@ namespace MovieShrinkBurn.Classes
 			IndexPriority = indexPriority;
 		}
 
+		/// <summary>
+		/// Current percentage of encoding.
+		/// </summary>
 		public double Progress
 		{
 			get { return m_Progress; }
@@ -65,11 +75,17 @@ namespace MovieShrinkBurn.Classes
 				OnPropertyChanged("Progress");
 			}
 		}
+		/// <summary>
+		/// Label name of the video.
+		/// </summary>
 		public string Label
 		{
 			get;
 			set;
 		}
+		/// <summary>
+		/// Zero without a MovieItem, so such an item adds nothing to duration-weighted totals.
+		/// </summary>
 		public double ItemDuration
 		{
 			get
@@ -91,6 +107,9 @@ namespace MovieShrinkBurn.Classes
 		}
 		private BitmapSource m_ProgressPicture;
 		private MovieShrinkBurn.Enumerations.EncoderPhases.EncoderPhase m_Phase;
+		/// <summary>
+		/// Current phase of encoding.
+		/// </summary>
 		public MovieShrinkBurn.Enumerations.EncoderPhases.EncoderPhase Phase
 		{
 			get { return m_Phase; }
@@ -140,6 +159,9 @@ namespace MovieShrinkBurn.Classes
 			}
 		}
 
+		/// <summary>
+		///  Coresponding / related MovieItem 
+		/// </summary>
 		public MovieItem MovieItem
 		{
 			set;
@@ -190,6 +212,9 @@ namespace MovieShrinkBurn.Classes
 			return Convert(selectedProfile, targetUri, out dummy);
 		}
 		/// <summary>
+		/// Encodes MovieItem once. The target size is placed between the calculator's minimum and
+		/// maximum according to the profile Quality. sOutputUri is set even if encoding fails.
+		/// Returns false on encoder failure or after an abort.
 		/// Sets Phase, IsActiveProgress and IndexPriority for the run and leaves them set
 		/// afterwards.
 		/// </summary>

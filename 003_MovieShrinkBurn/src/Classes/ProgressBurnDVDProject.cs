@@ -8,10 +8,7 @@ using System.Collections.ObjectModel;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using MovieShrinkBurn.Classes.Adav;
-using Adav2.ReadWrite2;
-using Adav2.Misc;
 using MovieStudio.Interop.ItemData;
-using Adav2.Types;
 using Adav2.Interop;
 using MovieStudio.Interop.MovieGoodies;
 using MovieShrinkBurn.Enumerations;
@@ -36,6 +33,7 @@ namespace MovieShrinkBurn.Classes
         private bool m_bIsPal;
         private bool m_bIs169;
         private string m_sTitle;
+        private string m_sDiscTitle;
         private Adav2.Interop.Drive m_selectedDrive;
         private MovieStudio.Interop.Video.VideoEncoder.DVDMediaSize m_mediaSize;
         private Peru.Uri m_TempTargetFolderURI;
@@ -74,6 +72,7 @@ namespace MovieShrinkBurn.Classes
  
             m_fWriteSpeed = burningData.SelectedWriteSpeed;
             m_sTitle = burningData.DiscTitleMenu;
+            m_sDiscTitle = burningData.DiscTitle;
             // A theme is used only when "none" is unchecked and a theme is selected. Otherwise
             // m_MenuThemeUri stays null and no menu pages are planned.
             if ((!burningData.IsNoneThemeChecked) && (burningData.SelectedMenuTheme != null))
@@ -197,7 +196,7 @@ namespace MovieShrinkBurn.Classes
                         AdavHandler.CheckWritableDisc(m_selectedDrive, AdavHandler.GetBurnDVDTypes(), out bExists);
                         // A disc that already holds data is erased before it is burned.
                         if (bExists) encoder.EraseDisc(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject);
-                        encoder.BurnDVD(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sTitle, m_fWriteSpeed);
+                        encoder.BurnDVD(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sDiscTitle, m_fWriteSpeed);
 
                         MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                     }

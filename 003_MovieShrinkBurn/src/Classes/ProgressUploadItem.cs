@@ -17,7 +17,7 @@ using MovieStudio.Interop;
 using Peru;
 
 using Portal;
-using Portal.Types;
+using static Portal.Types;
 using Portal.Youtube;
 
 namespace MovieShrinkBurn.Classes
@@ -143,20 +143,20 @@ namespace MovieShrinkBurn.Classes
                     }
                     
                     bool bDeleteTargetUri = false;
+                    Peru.Uri targetUri = m_TargetUri;
                     // A temporary folder is used only when no target was given. It is deleted
                     // after the upload, together with the converted file.
-                    if (m_TargetUri == null)
+                    if (targetUri == null)
                     {
                         bDeleteTargetUri = true;
 
-                        m_TargetUri = Peru.System.CreateTempFolder("ash", "msb");
+                        targetUri = Peru.System.CreateTempFolder("ash", "msb");
                     }
 
                     string output;
-                    bResult = progress.Convert(m_Profile, m_TargetUri, out output);
-                    // The upload methods read m_TargetUri, so at this point it must hold the path
-                    // of the converted file.
-                    m_TargetUri = new Peru.Uri(output);
+                    bResult = progress.Convert(m_Profile, targetUri, out output);
+                    // Each item uploads its own converted file.
+                    Peru.Uri outputUri = new Peru.Uri(output);
 
                     if (bResult)
                     {
@@ -165,17 +165,17 @@ namespace MovieShrinkBurn.Classes
                         // Any other portal name skips the upload and keeps the conversion result.
                         if (m_portal.Equals("youtube"))
                         {
-                            doYoutubeUpload(ref bResult, progress);
+                            doYoutubeUpload(ref bResult, progress, outputUri);
                         }
                         else if (m_portal.Equals("dailymotion"))
                         {
-                            doDailymotionUpload(ref bResult, progress);
+                            doDailymotionUpload(ref bResult, progress, outputUri);
                         }
                     }
 
                     if (bDeleteTargetUri)
                     {
-                        Peru.System.DeleteNonEmptyFolder(m_TargetUri);
+                        Peru.System.DeleteNonEmptyFolder(targetUri);
                     }
 
                     // RunFinish raises PropertyChanged for bound views, so it is marshalled to the
@@ -215,17 +215,17 @@ namespace MovieShrinkBurn.Classes
         /// Each call creates and configures a fresh portal. Each call also logs in before
         /// uploading.
         /// </summary>
-        private void doYoutubeUpload(ref bool bResult, IProgressBaseItem progress)
+        private void doYoutubeUpload(ref bool bResult, IProgressBaseItem progress, Peru.Uri fileUri)
         {
             Youtube portal = PortalManager.CreatePortalByName(m_portal) as Youtube;
             if (portal == null)
             {
                 throw new Exception("unknown portal string: " + m_portal);
             }
-            portal.SetParam(Param.PORTAL_OAUTH_SCOPE, GlobalDefines.YOUTUBE_OAUTH_SCOPE);
-            portal.SetParam(Param.PORTAL_OAUTH_CLIENT_ID, GlobalDefines.YOUTUBE_CLIENT_ID);
-            portal.SetParam(Param.PORTAL_OAUTH_CLIENT_SECRET, GlobalDefines.YOUTUBE_CLIENT_SECRET);
-            portal.SetParam(Param.PORTAL_OAUTH_CALLBACK_URI, GlobalDefines.YOUTUBE_CALLBACK_URI);
+            portal.SetParam(Param.ParamOAuthParamScope, GlobalDefines.YOUTUBE_OAUTH_SCOPE);
+            portal.SetParam(Param.ParamOAuthClientID, GlobalDefines.YOUTUBE_CLIENT_ID);
+            portal.SetParam(Param.ParamOAuthClientSecret, GlobalDefines.YOUTUBE_CLIENT_SECRET);
+            portal.SetParam(Param.ParamOAuthParamCallbackURL, GlobalDefines.YOUTUBE_CALLBACK_URI);
 
             // Example: 30 of 120 bytes sent gives 0.25. With encoding at 1.0, the row shows 0.5 +
             // 0.125 = 0.625. Result turns false once the user aborts.
@@ -250,7 +250,7 @@ namespace MovieShrinkBurn.Classes
                 List<string> tags = new List<string>();
                 tags.Add(Codeman.ApplicationName);
                 // A null video counts as a failed upload.
-                m_uploadedVideo = portal.uploadVideo(m_TargetUri, progress.Label, "", tags);
+                m_uploadedVideo = portal.uploadVideo(fileUri, progress.Label, "", tags);
                 bResult = m_uploadedVideo == null ? false : true;
             }
         }
@@ -258,17 +258,17 @@ namespace MovieShrinkBurn.Classes
         /// Same flow as the YouTube upload, except that uploadVideo returns the success flag
         /// directly.
         /// </summary>
-        private void doDailymotionUpload(ref bool bResult, IProgressBaseItem progress)
+        private void doDailymotionUpload(ref bool bResult, IProgressBaseItem progress, Peru.Uri fileUri)
         {
             Portal.Dailymotion.Dailymotion portal = PortalManager.CreatePortalByName(m_portal) as Portal.Dailymotion.Dailymotion;
             if (portal == null)
             {
                 throw new Exception("unknown portal string: " + m_portal);
             }
-            portal.SetParam(Param.PORTAL_OAUTH_SCOPE, GlobalDefines.DAILYMOTION_OAUTH_SCOPE);
-            portal.SetParam(Param.PORTAL_OAUTH_CLIENT_ID, GlobalDefines.DAILYMOTION_CLIENT_ID);
-            portal.SetParam(Param.PORTAL_OAUTH_CLIENT_SECRET, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
-            portal.SetParam(Param.PORTAL_OAUTH_CALLBACK_URI, GlobalDefines.DAILYMOTION_CALLBACK_URI);
+            portal.SetParam(Param.ParamOAuthParamScope, GlobalDefines.DAILYMOTION_OAUTH_SCOPE);
+            portal.SetParam(Param.ParamOAuthClientID, GlobalDefines.DAILYMOTION_CLIENT_ID);
+            portal.SetParam(Param.ParamOAuthClientSecret, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
+            portal.SetParam(Param.ParamOAuthParamCallbackURL, GlobalDefines.DAILYMOTION_CALLBACK_URI);
 
             portal.Callback += (sender, e2) =>
             {
@@ -287,7 +287,7 @@ namespace MovieShrinkBurn.Classes
             {
                 List<string> tags = new List<string>();
                 tags.Add(Codeman.ApplicationName);
-                bResult = portal.uploadVideo(m_TargetUri, progress.Label, "");
+                bResult = portal.uploadVideo(fileUri, progress.Label, "");
             }
         }
 

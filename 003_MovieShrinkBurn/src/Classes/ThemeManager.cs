@@ -26,7 +26,7 @@ namespace MovieShrinkBurn.Classes
 				return;
 			}
 			m_ThemeManager = new MovieStudio.Interop.ThemeXml.ThemeManager();
-			m_ThemeManager.ScanPath(Classes.AppInfo.Instance.ThemesPath);
+			m_ThemeManager.ScanPath(AppInfo.Instance.ThemesPath);
 			for (int ThemeCount = 0; ThemeCount < m_ThemeManager.ThemeCount; ThemeCount++)
 			{
 				// Each theme is disposed as soon as its fields are read into a ThemeItem.

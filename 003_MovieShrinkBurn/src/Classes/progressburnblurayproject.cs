@@ -32,6 +32,7 @@ namespace MovieShrinkBurn.Classes
         private bool m_bIsPal;
         private bool m_bIs1080;
         private string m_sTitle;
+        private string m_sDiscTitle;
         private Drive m_selectedDrive;
         private VideoEncoder.BlurayMediaSize m_mediaSize;
         private Uri m_TempTargetFolderURI;
@@ -111,6 +112,7 @@ namespace MovieShrinkBurn.Classes
 
 
             m_sTitle = burningData.DiscTitleMenu;
+            m_sDiscTitle = burningData.DiscTitle;
             if (burningData.SelectedMenuTheme != null)
                 m_MenuThemeUri = burningData.SelectedMenuTheme.ThemeUri;
 
@@ -152,7 +154,7 @@ namespace MovieShrinkBurn.Classes
             {
                 //intermediate
                 int menuPageCount = getMenuPageCount();
-                String msgIntermediateFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem.Intermediate", "%ITEM% for menu page");
+                string msgIntermediateFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem.Intermediate", "%ITEM% for menu page");
                 string msg_intermediate = msgIntermediateFormat;
                 for (int i = 0; i < m_MovieItems.Count; i++)
                 {
@@ -163,7 +165,7 @@ namespace MovieShrinkBurn.Classes
                 }
 
                 //menu page
-                String msgPageFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem", "Menu page %NUMBER%");
+                string msgPageFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem", "Menu page %NUMBER%");
                 string msg_page = msgPageFormat;
                 for (int i = 1; i <= menuPageCount; i++)
                 {
@@ -259,7 +261,7 @@ namespace MovieShrinkBurn.Classes
                             //need to erase disc
                             encoder.EraseDisc(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject);
                         }
-                        encoder.BurnBluray(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sTitle, m_fWriteSpeed);
+                        encoder.BurnBluray(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sDiscTitle, m_fWriteSpeed);
 
                         MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                     }
@@ -318,12 +320,12 @@ namespace MovieShrinkBurn.Classes
                 if (progressId >= 0)
                 {
                     progressBaseItem = m_ProgressList[progressId];
-                    if (progressType == VideoEncoderProgress.ProgressTypeEnum.progress_type_initEncode)
+                    if (progressType == VideoEncoderProgress.ProgressTypeEnum.ProgressTypeJobStart)
                     {
                         progressBaseItem.IsActiveProgress = true;
                         progressBaseItem.Phase = Enumerations.EncoderPhases.EncoderPhase.Encoding;
                     }
-                    if (progressType == VideoEncoderProgress.ProgressTypeEnum.progress_type_finish)
+                    if (progressType == VideoEncoderProgress.ProgressTypeEnum.ProgressTypeJobFinish)
                     {
                         progressBaseItem.RunFinish();
                     }
@@ -333,13 +335,13 @@ namespace MovieShrinkBurn.Classes
                     //menu progress item
                     int progressIdCorrected = progressId;
                     // Ids below -pageCount are intermediate menu items. For example, with 4 movies
-                    // and 2 pages, id -3 becomes 3 - 2 + 2 = 3.
+                    // and 2 pages, id -3 becomes 3 - 2 + 3 = 4, the first row after the movies.
                     if (progressIdCorrected < (-getMenuPageCount()))
                     {
                         //intermediate menu -> convert index
                         progressIdCorrected *= -1;//invert
                         progressIdCorrected -= (getMenuPageCount());//move to first menu item index
-                        progressIdCorrected += m_MovieItems.Count - 2;//move to information after movies
+                        progressIdCorrected += m_MovieItems.Count - 1;//move to information after movies
                     }
                     else
                     {
@@ -355,12 +357,12 @@ namespace MovieShrinkBurn.Classes
                     if (progressIdCorrected < m_ProgressList.Count)
                     {
                         progressBaseItem = m_ProgressList[progressIdCorrected];
-                        if (progressType == VideoEncoderProgress.ProgressTypeEnum.progress_type_initEncode)
+                        if (progressType == VideoEncoderProgress.ProgressTypeEnum.ProgressTypeJobStart)
                         {
                             progressBaseItem.IsActiveProgress = true;
                             progressBaseItem.Phase = Enumerations.EncoderPhases.EncoderPhase.Encoding;
                         }
-                        if (progressType == VideoEncoderProgress.ProgressTypeEnum.progress_type_finish)
+                        if (progressType == VideoEncoderProgress.ProgressTypeEnum.ProgressTypeJobFinish)
                         {
                             progressBaseItem.RunFinish();
                         }
@@ -373,13 +375,13 @@ namespace MovieShrinkBurn.Classes
                 {
                     switch (progressType)
                     {
-                        case VideoEncoderProgress.ProgressTypeEnum.progress_type_picture:
+                        case VideoEncoderProgress.ProgressTypeEnum.ProgressTypePicture:
                             // The picture is disposed once it has been converted to a bitmap
                             // source.
                             using (VideoPicture pic = progress.Picture)
                                 progressBaseItem.ProgressPicture = pic.CreateBitmapSource();
                             break;
-                        case VideoEncoderProgress.ProgressTypeEnum.progress_type_individual_progress:
+                        case VideoEncoderProgress.ProgressTypeEnum.ProgressTypeProgress:
                             progressBaseItem.Progress = progress.IndividualProgress;
                             break;
 

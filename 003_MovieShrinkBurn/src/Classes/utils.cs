@@ -10,7 +10,7 @@ using System.Text;
 using Microsoft.Win32;
 
 namespace MovieShrinkBurn.Classes {
-	public class utils {
+	public static class utils {
 
 		/// <summary>
 		/// Cache keyed by lower-cased resource name, shared by all callers and guarded by its own
@@ -189,7 +189,7 @@ namespace MovieShrinkBurn.Classes {
         /// When bReturnTopMost is set, the walk goes past the first match and returns the outermost
         /// T on the visual path.
         /// </summary>
-        public static T FindAnchestor<T>(DependencyObject current, bool bReturnTopMost = false)
+        public static T FindAnchestor<T>(this DependencyObject current, bool bReturnTopMost = false)
         where T : DependencyObject {
             do {
                 if (current is T) {

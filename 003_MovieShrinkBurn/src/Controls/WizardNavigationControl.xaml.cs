@@ -57,7 +57,7 @@ namespace MovieShrinkBurn.Controls
         /// Gets or sets the next button text.
         /// </summary>
         /// <value>The next button text.</value>
-        public string NextButtonText { get { return Lang._("MovieShrinkBurn.Wizard.Navgation.Next", "Next"); } set { } }
+        public string NextButtonText { get { return Lang._("MovieShrinkBurn.Wizard.Navgation.Next", "Next"); } set { NextButton.Content = value; } }
 
         /// <summary>
         /// Gets or sets a value indicating whether the previous button enabled.
@@ -82,7 +82,7 @@ namespace MovieShrinkBurn.Controls
         /// Gets or sets the previous button text.
         /// </summary>
         /// <value>The previous button text.</value>
-        public string PreviousButtonText { get {return Lang._("MovieShrinkBurn.Wizard.Navgation.Back", "Back"); } set { } }
+        public string PreviousButtonText { get {return Lang._("MovieShrinkBurn.Wizard.Navgation.Back", "Back"); } set { PrevButton.Content = value; } }
 
         /// <summary>
         /// Explicit implementation that passes the interface's Visibility through to the control's

@@ -1,6 +1,4 @@
 using System.Resources;
-using Common.Helper;
-using Lang;
 using MovieShrinkBurn.Interfaces;
 
 namespace MovieShrinkBurn.Enumerations

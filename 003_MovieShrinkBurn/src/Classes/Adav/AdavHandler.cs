@@ -107,8 +107,10 @@ namespace MovieShrinkBurn.Classes.Adav {
 
         public static MediumType[] GetBurnBlurayTypes() {
             return new[] { 
-                MediumType.MediumType_BDR_SL,
-                MediumType.MediumType_BDR_DL,
+                MediumType.ADAV_MDT_BD_R,
+                MediumType.ADAV_MDT_BD_RE,
+                MediumType.ADAV_MDT_BD_R_DL,
+                MediumType.ADAV_MDT_BD_RE_DL,
             };
         }
 
@@ -126,12 +128,12 @@ namespace MovieShrinkBurn.Classes.Adav {
                     rootFolder.AddFile(Pathes.UriToNativePath(uri), uri.Filename);
                 } else {
                     Uri uri = cursor.GetURI();
-                    String folder = uri.ToString();
+                    string folder = uri.ToString();
                     // A trailing slash is stripped so the last segment is the name, e.g.
                     // "a/b/VIDEO_TS/" gives "VIDEO_TS".
                     if(folder.EndsWith("/")) folder = folder.Remove(folder.Length - 1);
                     int idx = folder.LastIndexOf("/") + 1;
-                    String folderName = folder.Substring(idx);
+                    string folderName = folder.Substring(idx);
 
                     enumerateFolders(uri, rootFolder.CreateFolder(folderName));
                 }
@@ -140,13 +142,15 @@ namespace MovieShrinkBurn.Classes.Adav {
 
         public static MediumType[] GetBurnDVDTypes() {
             return new[] { 
-                MediumType.MediumType_DVD_SL,
-                MediumType.MediumType_DVD_SL_Plus_R,
-                MediumType.MediumType_DVD_SL_Plus_RW,
-                MediumType.MediumType_DVD_DL,
-                MediumType.MediumType_DVD_DL_MinusR,
-                MediumType.MediumType_DVD_DL_Plus_R,
-                MediumType.MediumType_DVD_DL_Plus_RW
+                MediumType.ADAV_MDT_DVD_R,
+                MediumType.ADAV_MDT_DVD_RW,
+                MediumType.ADAV_MDT_DVD_RAM,
+                MediumType.ADAV_MDT_DVD_PLUS_R,
+                MediumType.ADAV_MDT_DVD_PLUS_RW,
+                MediumType.ADAV_MDT_DVD_R_DL,
+                MediumType.ADAV_MDT_DVD_RW_DL,
+                MediumType.ADAV_MDT_DVD_PLUS_R_DL,
+                MediumType.ADAV_MDT_DVD_PLUS_RW_DL
             };
         }
 

@@ -4,8 +4,6 @@ using MovieShrinkBurn.Classes;
 using Adav2.Interop;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
-using Adav2.ReadWrite2;
-using Adav2.Misc;
 using Adav2.Interop.Types;
 
 namespace MovieShrinkBurn.Classes.Adav
@@ -123,7 +121,7 @@ namespace MovieShrinkBurn.Classes.Adav
                     (mediumType == MediumType.ADAV_MDT_DVD_RW) ||
                     (mediumType == MediumType.ADAV_MDT_DVD_RW_DL) ||
                     (mediumType == MediumType.ADAV_MDT_DVD_PLUS_R) ||
-                    (mediumType == MediumType.ADAV_MDT_DVD_PLUS_RW_DVD) ||
+                    (mediumType == MediumType.ADAV_MDT_DVD_PLUS_RW_DL) ||
                     (mediumType == MediumType.ADAV_MDT_DVD_PLUS_R_DL) ||
                     (mediumType == MediumType.ADAV_MDT_DVD_PLUS_RW)) { }
                 else

@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Data;
 using Ash_Lang2.Interop;
-using MovieShrinkBurn.Enumerations.EncoderPhases;
+using static MovieShrinkBurn.Enumerations.EncoderPhases;
 using System.Globalization;
 
 namespace MovieShrinkBurn.Classes.ValueConverter {

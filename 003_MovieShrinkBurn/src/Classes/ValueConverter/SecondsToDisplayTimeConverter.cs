@@ -6,6 +6,11 @@ using System.Windows;
 
 namespace MovieShrinkBurn.Classes.ValueConverter
 {
+    /// <summary>
+    /// Turns remaining seconds (a boxed double) into rough text. Null, other types and values below
+    /// 0.01 show "estimating...". The ranges are: under 60 s, under 180 s, whole minutes under an
+    /// hour, then hours and minutes.
+    /// </summary>
     class SecondsToDisplayTimeConverter : IValueConverter
     {
         /// <summary>
