@@ -71,6 +71,9 @@ namespace MovieShrinkBurn
                 return true;
             }
 
+            // The erase answer holds only for the disc checked now; folder mode erases nothing.
+            m_burningData.IsEraseDisc = false;
+
             // In folder mode none of the drive checks apply, so this branch always returns on its
             // own.
             if (saveProjectToFolder.IsChecked.Value)
@@ -382,6 +385,11 @@ namespace MovieShrinkBurn
 								{
 									_cDrive = new CustomDrive(drive, new CustomDrive.DriveOkHandler(m_burningData.DriveOkCheckCallback.Invoke), true);
 									m_burningData.Drives.Add(_cDrive);
+								}
+								else if (_cDrive.IsDiscOk != m_burningData.IsDriveOk(_cDrive))
+								{
+									// The disc check follows the format, which may have changed since the last visit.
+									_cDrive.TriggerReload(false);
 								}
 								// Without a prior selection, the first drive is selected by
 								// default.

@@ -1,9 +1,6 @@
 // Stand-in for the maker's online services (Ash_Inet, not available here): no menu items, no network, not the full version.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("Tests")]
 
 namespace Ash_Inet
 {
@@ -32,19 +29,11 @@ namespace Ash_Inet
         }
 
         private static readonly List<string> s_ProblemReportFiles = new List<string>();
-        private static bool s_FullVersion;
-
-        internal static string ProductLang { get; private set; }
+        private static string s_ProductLang;
 
         public static void ainet_SetProductLang(string langId)
         {
-            ProductLang = langId;
-        }
-
-        /// The files of the problem report being put together.
-        internal static string[] ProblemReportFiles
-        {
-            get { lock (s_ProblemReportFiles) return s_ProblemReportFiles.ToArray(); }
+            s_ProductLang = langId;
         }
 
         public static void ainet_ProblemReportClearFiles()
@@ -67,13 +56,7 @@ namespace Ash_Inet
         /// 1 for the full (paid) version; this stand-in answers 0, the trial.
         public static int ainet_RegistrationManagerIsFullVersion()
         {
-            return s_FullVersion ? 1 : 0;
-        }
-
-        /// For tests only.
-        internal static void SetFullVersionForTest(bool fullVersion)
-        {
-            s_FullVersion = fullVersion;
+            return 0;
         }
 
         public static int ainet_GetMenuItemsCount(AinetMenuType type)

@@ -2,11 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using Common.Logging.Classes;
-
-[assembly: InternalsVisibleTo("Tests")]
 
 namespace Common
 {

@@ -10,7 +10,8 @@ namespace LangID2.Interop
     {
         private readonly string m_FullID;
 
-        /// Accepts '-' or '_' between the parts, in any case; an empty id stands for no language.
+        /// Accepts '-' or '_' between the parts, in any case; parts after the region (a variant such as
+        /// "valencia") are left out; an empty id stands for no language.
         public LanguageID(string fullId)
         {
             string text = (fullId ?? "").Trim().Replace('_', '-').ToLowerInvariant();
@@ -20,9 +21,9 @@ namespace LangID2.Interop
                 next++;
             if (next < parts.Length && (IsPart(parts[next], 2, 2, char.IsLetter) || IsPart(parts[next], 3, 3, char.IsDigit)))
                 next++;
-            if (text.Length > 0 && (!IsPart(parts[0], 2, 3, char.IsLetter) || next < parts.Length))
+            if (text.Length > 0 && !IsPart(parts[0], 2, 3, char.IsLetter))
                 throw new ArgumentException("not a language id: " + fullId, "fullId");
-            m_FullID = text;
+            m_FullID = string.Join("-", parts, 0, next);
         }
 
         private static bool IsPart(string part, int min, int max, Func<char, bool> isChar)

@@ -11,7 +11,8 @@ namespace Peru
             m_Text = uri ?? string.Empty;
         }
 
-        /// A relative URI is resolved against the folder of the base; an absolute one stands alone.
+        /// A relative URI (a path as typed, such as a file name) is resolved against the folder of the
+        /// base; an absolute one stands alone.
         public Uri(Uri baseUri, Uri relativeUri) : this(Combine(baseUri, relativeUri)) { }
 
         private static string Combine(Uri baseUri, Uri relativeUri)
@@ -19,7 +20,8 @@ namespace Peru
             string relative = relativeUri == null ? string.Empty : relativeUri.m_Text.Replace('\\', '/');
             if (baseUri == null || baseUri.IsEmpty || relative.Contains(":/") || relative.StartsWith("/"))
                 return relative;
-            return baseUri.FolderURI.m_Text + global::System.Uri.EscapeUriString(relative);
+            // '#' and '?' are part of the name here, not a fragment or query.
+            return baseUri.FolderURI.m_Text + global::System.Uri.EscapeUriString(relative).Replace("#", "%23").Replace("?", "%3F");
         }
 
         public override string ToString() { return m_Text; }
@@ -70,14 +72,14 @@ namespace Peru
             }
         }
 
-        /// The extension without its dot, or an empty string.
+        /// The extension with its dot (".avi"), or an empty string.
         public string FileExtension
         {
             get
             {
                 string name = Filename;
                 int dot = name.LastIndexOf('.');
-                return dot < 0 || IsFolder ? string.Empty : name.Substring(dot + 1);
+                return dot < 0 || IsFolder ? string.Empty : name.Substring(dot);
             }
         }
     }

@@ -24,7 +24,9 @@ namespace MovieShrinkBurn.Classes {
             m_EraseProgressItem = new ProgressBaseItem(null, sLabel, 0);
             progressList.Add(m_EraseProgressItem);
 
-            m_TargetDrive = burningData.SelectedDrive.ADAVDrive;
+            // An own clone: the finalizer disposes it, and the burn project goes on with the
+            // selected drive's object.
+            m_TargetDrive = (Drive)burningData.SelectedDrive.ADAVDrive.Clone();
         }
 
         ~ProgressEraseDiscItem() {
