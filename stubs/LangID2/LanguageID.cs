@@ -47,8 +47,6 @@ namespace LangID2.Interop
             get { return m_FullID; }
         }
 
-        public override string ToString() { return m_FullID; }
-
         public override bool Equals(object obj)
         {
             LanguageID other = obj as LanguageID;

@@ -11,8 +11,7 @@ namespace Peru
             return Epoch.AddMilliseconds(time).ToLocalTime();
         }
 
-        /// The display name of a disc medium type: its Description, else made from its name, e.g.
-        /// MediumType_DVD_DL_Plus_R gives "DVD+R DL".
+        /// The display name of a disc medium type: its Description, else its name.
         public static string MediumTypeToString(global::System.Enum mediumType)
         {
             string name = mediumType.ToString();
@@ -20,28 +19,7 @@ namespace Peru
             object[] descriptions = field == null ? new object[0] : field.GetCustomAttributes(typeof(global::System.ComponentModel.DescriptionAttribute), false);
             if (descriptions.Length > 0)
                 return ((global::System.ComponentModel.DescriptionAttribute)descriptions[0]).Description;
-            foreach (string prefix in new[] { "MediumType_", "ADAV_MDT_" })
-                if (name.StartsWith(prefix))
-                    name = name.Substring(prefix.Length);
-            string[] parts = name.Split('_');
-            string result = parts[0];
-            string sign = "-";
-            bool dualLayer = false;
-            for (int i = 1; i < parts.Length; i++)
-            {
-                string part = parts[i].ToUpperInvariant();
-                if (part == "PLUS" || part == "MINUS")
-                    sign = part == "PLUS" ? "+" : "-";
-                else if (part == "SL" || part == "DL")
-                    dualLayer |= part == "DL";
-                else if (part.StartsWith("MINUS"))
-                    result += "-" + parts[i].Substring(5);
-                else if (part == "R" || part == "RW" || part == "RE" || part == "RAM")
-                    result += sign + parts[i];
-                else
-                    result += " " + parts[i];
-            }
-            return dualLayer ? result + " DL" : result;
+            return name;
         }
     }
 
