@@ -27,6 +27,7 @@ namespace Common.Logging.Classes
         private const int KeptLogs = 10;
         private static readonly LogfileManager s_Instance = new LogfileManager();
         private readonly object m_Lock = new object();
+        private bool m_Started;
 
         private LogfileManager()
         {
@@ -63,7 +64,7 @@ namespace Common.Logging.Classes
             {
                 try
                 {
-                    if (!File.Exists(LogFile))
+                    if (!m_Started)
                         StartLogFile();
                     File.AppendAllText(LogFile, line);
                 }
@@ -83,6 +84,7 @@ namespace Common.Logging.Classes
             Array.Sort(logs, (a, b) => File.GetLastWriteTimeUtc(a).CompareTo(File.GetLastWriteTimeUtc(b)));
             for (int i = 0; i <= logs.Length - KeptLogs; i++)
                 File.Delete(logs[i]);
+            m_Started = true;
         }
 
         private class ClassLog : ILog

@@ -54,7 +54,7 @@ namespace MovieStudio.Interop
         private Moviestudio()
         {
             m_SettingsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MovieStudio.Interop");
-            m_TempBaseURI = UriPath.FromNative(Path.Combine(Path.GetTempPath(), "MovieStudio"), true);
+            m_TempBaseURI = Peru.Pathes.NativePathToUri(Path.Combine(Path.GetTempPath(), "MovieStudio") + Path.DirectorySeparatorChar);
         }
 
         public bool IsBoxedEncoder { get; set; }
@@ -70,18 +70,18 @@ namespace MovieStudio.Interop
 
         public Peru.Uri AutosaveURI
         {
-            get { return UriPath.FromNative(Path.Combine(m_SettingsFolder, "autosave.xml"), false); }
+            get { return Peru.Pathes.NativePathToUri(Path.Combine(m_SettingsFolder, "autosave.xml")); }
         }
 
         /// The profile folder beside the program.
         public Peru.Uri ProfileBaseURI
         {
-            get { return UriPath.FromNative(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "profile"), true); }
+            get { return Peru.Pathes.NativePathToUri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "profile") + Path.DirectorySeparatorChar); }
         }
 
         public bool Init()
         {
-            Directory.CreateDirectory(UriPath.ToNative(m_TempBaseURI));
+            Directory.CreateDirectory(Peru.Pathes.UriToNativePath(m_TempBaseURI));
             return true;
         }
 
@@ -156,26 +156,6 @@ namespace MovieStudio.Interop
                 }
                 return m_Settings;
             }
-        }
-    }
-
-    /// File URIs (file:///abs/path, folders end with '/') and native paths.
-    internal static class UriPath
-    {
-        public static string ToNative(Peru.Uri uri)
-        {
-            string text = uri.ToString();
-            if (text.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
-                text = new System.Uri(text).LocalPath;
-            return text;
-        }
-
-        public static Peru.Uri FromNative(string path, bool isFolder)
-        {
-            string text = new System.Uri(Path.GetFullPath(path)).AbsoluteUri;
-            if (isFolder && !text.EndsWith("/"))
-                text += "/";
-            return new Peru.Uri(text);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace MovieStudio.Interop.Profile
 
         public MediaFormats(Peru.Uri profilePath) : base(IntPtr.Zero)
         {
-            XElement root = XElement.Load(UriPath.ToNative(profilePath));
+            XElement root = XElement.Load(Peru.Pathes.UriToNativePath(profilePath));
             foreach (XElement format in root.Elements("format"))
                 m_Formats.Add(new MediaFormat(format));
         }

@@ -16,7 +16,7 @@ namespace MovieStudio.Interop.ThemeXml
 
         public void ScanPath(Peru.Uri folder)
         {
-            string path = UriPath.ToNative(folder);
+            string path = Peru.Pathes.UriToNativePath(folder);
             if (!Directory.Exists(path))
                 return;
             string[] folders = Directory.GetDirectories(path);
@@ -51,7 +51,7 @@ namespace MovieStudio.Interop.ThemeXml
         /// The theme of a theme.xml's URI.
         internal static ThemeXml Load(Peru.Uri themeURI)
         {
-            return new ThemeXml(UriPath.ToNative(themeURI));
+            return new ThemeXml(Peru.Pathes.UriToNativePath(themeURI));
         }
 
         public string TextID { get { return (string)m_Theme.Attribute("textid") ?? string.Empty; } }
@@ -60,10 +60,10 @@ namespace MovieStudio.Interop.ThemeXml
 
         public Peru.Uri PreviewURI
         {
-            get { return UriPath.FromNative(Path.Combine(Path.GetDirectoryName(m_File), (string)m_Theme.Attribute("preview") ?? string.Empty), false); }
+            get { return Peru.Pathes.NativePathToUri(Path.Combine(Path.GetDirectoryName(m_File), (string)m_Theme.Attribute("preview") ?? string.Empty)); }
         }
 
-        public Peru.Uri ThemeURI { get { return UriPath.FromNative(m_File, false); } }
+        public Peru.Uri ThemeURI { get { return Peru.Pathes.NativePathToUri(m_File); } }
 
         internal uint BackgroundColor { get { return Color("background", 0xFF000000); } }
 

@@ -92,7 +92,7 @@ namespace MovieStudio.Interop.Video
             {
                 List<string> sources = Sources(items);
                 long total = Length(sources);
-                string target = UriPath.ToNative(output);
+                string target = Peru.Pathes.UriToNativePath(output);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 return CopyFiles(sources, target, written => Report(VideoEncoderProgress.ProgressTypeEnum.ProgressTypeProgress, 0, Share(written, total), Share(written, total)));
             }
@@ -110,7 +110,7 @@ namespace MovieStudio.Interop.Video
         /// inputs 0, 1, ...; menu page n is -n.
         public bool EncodeDVD(List<VideoEncoderInput> inputs, Peru.Uri profileBase, Peru.Uri targetFolder, Peru.Uri menuTheme, string title, bool isPal, bool is169, DVDMediaSize mediaSize)
         {
-            string folder = UriPath.ToNative(targetFolder);
+            string folder = Peru.Pathes.UriToNativePath(targetFolder);
             if (!EncodeTitles(inputs, folder, index => string.Format("VTS_{0:00}_1.VOB", index + 1)))
                 return false;
             if (menuTheme != null)
@@ -129,7 +129,7 @@ namespace MovieStudio.Interop.Video
         /// menu page n is -n; the menu clip of input i is -(pages + 1 + i).
         public bool EncodeBluray(List<VideoEncoderInput> inputs, Peru.Uri profileBase, Peru.Uri targetFolder, Peru.Uri menuTheme, string title, bool isPal, bool is1080, BlurayMediaSize mediaSize)
         {
-            string folder = Path.Combine(UriPath.ToNative(targetFolder), "BDMV", "STREAM");
+            string folder = Path.Combine(Peru.Pathes.UriToNativePath(targetFolder), "BDMV", "STREAM");
             if (!EncodeTitles(inputs, folder, index => string.Format("{0:00000}.m2ts", index)))
                 return false;
             if (menuTheme != null)
@@ -152,7 +152,7 @@ namespace MovieStudio.Interop.Video
         /// The disc gets the folder's files in VIDEO_TS and an empty AUDIO_TS.
         public void BurnDVD(IntPtr adav, Drive drive, Peru.Uri folder, string title, double writeSpeed)
         {
-            string source = UriPath.ToNative(folder);
+            string source = Peru.Pathes.UriToNativePath(folder);
             string disc = Path.Combine(source, "DISC");
             string videoTs = Path.Combine(disc, "VIDEO_TS");
             Directory.CreateDirectory(videoTs);
@@ -164,7 +164,7 @@ namespace MovieStudio.Interop.Video
 
         public void BurnBluray(IntPtr adav, Drive drive, Peru.Uri folder, string title, double writeSpeed)
         {
-            Burn(drive, UriPath.ToNative(folder), writeSpeed);
+            Burn(drive, Peru.Pathes.UriToNativePath(folder), writeSpeed);
         }
 
         public void EraseDisc(IntPtr adav, Drive drive)
@@ -208,17 +208,19 @@ namespace MovieStudio.Interop.Video
         {
             Directory.CreateDirectory(folder);
             List<List<string>> sources = new List<List<string>>();
+            List<long> lengths = new List<long>();
             long total = 0;
             foreach (VideoEncoderInput input in inputs)
             {
                 sources.Add(Sources(input.Items));
-                total += Length(sources[sources.Count - 1]);
+                lengths.Add(Length(sources[sources.Count - 1]));
+                total += lengths[lengths.Count - 1];
             }
 
             long done = 0;
             for (int index = 0; index < sources.Count; index++)
             {
-                long length = Length(sources[index]);
+                long length = lengths[index];
                 long before = done;
                 int id = index;
                 if (!Report(VideoEncoderProgress.ProgressTypeEnum.ProgressTypeJobStart, id, Share(before, total), 0)
@@ -284,7 +286,7 @@ namespace MovieStudio.Interop.Video
             {
                 global::MovieStudio.Interop.ItemData.VideoItemData video = item as global::MovieStudio.Interop.ItemData.VideoItemData;
                 if (video != null && video.Source != null)
-                    sources.Add(UriPath.ToNative(video.Source));
+                    sources.Add(Peru.Pathes.UriToNativePath(video.Source));
             }
             return sources;
         }

@@ -127,7 +127,7 @@ namespace MovieStudio.Interop.Video
             }
 
             int frameNum, frameDen;
-            FrameRate.Read(UriPath.ToNative(m_Uri), out frameNum, out frameDen);
+            FrameRate.Read(Peru.Pathes.UriToNativePath(m_Uri), out frameNum, out frameDen);
             FrameRateNum = frameNum;
             FrameRateDen = frameDen;
             IsOpened = true;

@@ -6,7 +6,7 @@ namespace Peru
         /// Now, in Peru time: milliseconds since 1970-01-01 UTC.
         public static long TimeMillis
         {
-            get { return (global::System.DateTime.UtcNow.Ticks - 621355968000000000L) / global::System.TimeSpan.TicksPerMillisecond; }
+            get { return (global::System.DateTime.UtcNow - Utils.Epoch).Ticks / global::System.TimeSpan.TicksPerMillisecond; }
         }
     }
 

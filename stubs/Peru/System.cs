@@ -59,12 +59,7 @@ namespace Peru
             string parent = Pathes.UriToNativePath(baseFolder.FolderURI);
             string path;
             do
-            {
-                int number;
-                lock (s_Random)
-                    number = s_Random.Next(0x10000000);
-                path = global::System.IO.Path.Combine(parent, prefix + number.ToString("x7") + suffix);
-            }
+                path = NewName(parent, prefix, suffix);
             while (global::System.IO.Directory.Exists(path) || global::System.IO.File.Exists(path));
             global::System.IO.Directory.CreateDirectory(path);
             return Pathes.NativePathToUri(path + global::System.IO.Path.DirectorySeparatorChar);
@@ -80,10 +75,7 @@ namespace Peru
         {
             while (true)
             {
-                int number;
-                lock (s_Random)
-                    number = s_Random.Next(0x10000000);
-                string path = global::System.IO.Path.Combine(global::System.IO.Path.GetTempPath(), prefix + number.ToString("x7") + suffix);
+                string path = NewName(global::System.IO.Path.GetTempPath(), prefix, suffix);
                 try
                 {
                     using (new global::System.IO.FileStream(path, global::System.IO.FileMode.CreateNew))
@@ -95,6 +87,15 @@ namespace Peru
                         throw;
                 }
             }
+        }
+
+        /// folder/prefix + a random number + suffix.
+        private static string NewName(string folder, string prefix, string suffix)
+        {
+            int number;
+            lock (s_Random)
+                number = s_Random.Next(0x10000000);
+            return global::System.IO.Path.Combine(folder, prefix + number.ToString("x7") + suffix);
         }
 
         /// The user's folder of the kind asked for; the home folder where the system names none.

@@ -11,8 +11,7 @@ namespace Peru
             m_Text = uri ?? string.Empty;
         }
 
-        /// A relative URI (a path as typed, such as a file name) is resolved against the folder of the
-        /// base; an absolute one stands alone.
+        /// A relative URI is resolved against the folder of the base; an absolute one stands alone.
         public Uri(Uri baseUri, Uri relativeUri) : this(Combine(baseUri, relativeUri)) { }
 
         private static string Combine(Uri baseUri, Uri relativeUri)
@@ -20,8 +19,7 @@ namespace Peru
             string relative = relativeUri == null ? string.Empty : relativeUri.m_Text.Replace('\\', '/');
             if (baseUri == null || baseUri.IsEmpty || relative.Contains(":/") || relative.StartsWith("/"))
                 return relative;
-            // '#' and '?' are part of the name here, not a fragment or query.
-            return baseUri.FolderURI.m_Text + global::System.Uri.EscapeUriString(relative).Replace("#", "%23").Replace("?", "%3F");
+            return baseUri.FolderURI.m_Text + global::System.Uri.EscapeUriString(relative);
         }
 
         public override string ToString() { return m_Text; }

@@ -3,7 +3,7 @@ namespace Peru
 {
     public static class Utils
     {
-        private static readonly global::System.DateTime Epoch = new global::System.DateTime(1970, 1, 1, 0, 0, 0, global::System.DateTimeKind.Utc);
+        internal static readonly global::System.DateTime Epoch = new global::System.DateTime(1970, 1, 1, 0, 0, 0, global::System.DateTimeKind.Utc);
 
         /// Peru times are milliseconds since 1970-01-01 UTC.
         public static global::System.DateTime getDateTimeFromPeruTime(long time)
