@@ -1,6 +1,8 @@
-// Stand-in for the maker's online services (Ash_Inet, not available here): no menu items, no network, not the full version.
+// Stand-in for the maker's online services (Ash_Inet, not available here): no network, not the full version; the menus list
+// the items that the program handles (Help: problem report; Other: buy now, licence; Settings: none).
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Ash_Inet
 {
@@ -59,29 +61,41 @@ namespace Ash_Inet
             return 0;
         }
 
+        private static AinetMenuID[] MenuItems(AinetMenuType type)
+        {
+            switch (type)
+            {
+                case AinetMenuType.AinetMenuHelp: return new[] { AinetMenuID.MI_CrashReport };
+                case AinetMenuType.AinetMenuOther: return new[] { AinetMenuID.MI_BuyNow, AinetMenuID.MI_LicenseWindow };
+                default: return new AinetMenuID[0];
+            }
+        }
+
         public static int ainet_GetMenuItemsCount(AinetMenuType type)
         {
-            return 0;
+            return MenuItems(type).Length;
         }
 
         public static AinetMenuID ainet_GetMenuItemsID(AinetMenuType type, int index)
         {
-            throw new ArgumentOutOfRangeException("index");
+            return MenuItems(type)[index];
         }
 
+        /// The caller frees the text with ainet_FreeWideString.
         public static IntPtr ainet_GetMenuItemsText(AinetMenuType type, int index)
         {
-            throw new ArgumentOutOfRangeException("index");
+            return Marshal.StringToCoTaskMemUni(AshInetManager.MenuItemsGetText(ainet_GetMenuItemsID(type, index)));
         }
 
+        /// No icons here: an empty string, which the caller frees with ainet_FreeWideString.
         public static IntPtr ainet_GetMenuItemsImagePNG(AinetMenuType type, int index)
         {
-            throw new ArgumentOutOfRangeException("index");
+            return Marshal.StringToCoTaskMemUni("");
         }
 
         public static void ainet_FreeWideString(IntPtr text)
         {
-            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(text);
+            Marshal.FreeCoTaskMem(text);
         }
 
         /// No menu item has an action here.
