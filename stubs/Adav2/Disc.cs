@@ -2,7 +2,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Reflection;
 
 namespace Adav2.Interop.Types
 {
@@ -58,7 +57,7 @@ namespace Adav2.Interop.Types
         {
             get
             {
-                string name = MediumTypeName(MediumType);
+                string name = Peru.Utils.MediumTypeToString(MediumType);
                 bool doubleLayer = name.EndsWith(" DL");
                 if (name.StartsWith("BD"))
                     return doubleLayer ? 50050629632L : 25025314816L;
@@ -69,7 +68,7 @@ namespace Adav2.Interop.Types
         /// The speeds that the drive can write this disc with; none when it cannot be written.
         public ReadOnlyCollection<double> GetWriteSpeeds(DriveSpeedUnits units)
         {
-            string name = MediumTypeName(MediumType);
+            string name = Peru.Utils.MediumTypeToString(MediumType);
             double[] speeds;
             if (!IsWritable)
                 speeds = new double[0];
@@ -84,13 +83,7 @@ namespace Adav2.Interop.Types
 
         public override string ToString()
         {
-            return MediumTypeName(MediumType) + (IsEmpty ? ", blank" : ", written") + (IsErasable ? ", erasable" : "");
-        }
-
-        internal static string MediumTypeName(MediumType type)
-        {
-            FieldInfo field = typeof(MediumType).GetField(type.ToString());
-            return ((DescriptionAttribute)field.GetCustomAttribute(typeof(DescriptionAttribute))).Description;
+            return Peru.Utils.MediumTypeToString(MediumType) + (IsEmpty ? ", blank" : ", written") + (IsErasable ? ", erasable" : "");
         }
 
         /// The type whose name is given (case and spaces aside), or null.
@@ -99,7 +92,7 @@ namespace Adav2.Interop.Types
             string wanted = name.Replace(" ", "").ToUpperInvariant();
             foreach (MediumType type in Enum.GetValues(typeof(MediumType)))
             {
-                if (MediumTypeName(type).Replace(" ", "") == wanted)
+                if (Peru.Utils.MediumTypeToString(type).Replace(" ", "") == wanted)
                     return type;
             }
             return null;
@@ -107,7 +100,7 @@ namespace Adav2.Interop.Types
 
         internal static bool IsRewritable(MediumType type)
         {
-            string name = MediumTypeName(type);
+            string name = Peru.Utils.MediumTypeToString(type);
             return name.Contains("RW") || name.Contains("RE") || name.Contains("RAM");
         }
     }

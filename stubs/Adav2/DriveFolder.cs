@@ -70,7 +70,7 @@ namespace Adav2.Interop
             {
                 File.WriteAllLines(MediumFile, new[]
                 {
-                    "medium=" + Disc.MediumTypeName(type),
+                    "medium=" + Peru.Utils.MediumTypeToString(type),
                     "blank=" + (blank ? "yes" : "no"),
                     "erasable=" + (erasable ? "yes" : "no")
                 });
