@@ -309,6 +309,18 @@ namespace
         return true;
     }
 
+    // Records an uploaded video on the portal.
+    Video* AddVideo(Portal* portal, const Upload& upload, const char16_t* title, const char16_t* description)
+    {
+        Video* video = new Video();
+        video->id = portal->NewId("video");
+        video->path = upload.path;
+        video->title = In(title);
+        video->description = In(description);
+        portal->videos.push_back(video);
+        return video;
+    }
+
     Album* FindAlbum(Portal* portal, const std::string& id)
     {
         for (Album* album : portal->albums)
@@ -704,14 +716,9 @@ EXPORT void* PORTAL_Youtube_uploadVideo(void* p, const char16_t* uri, const char
     Upload upload;
     if (!portal || !ReadUpload(portal, uri, upload))
         return nullptr;
-    Video* video = new Video();
-    video->id = portal->NewId("video");
-    video->path = upload.path;
-    video->title = In(message);
-    video->description = In(description);
+    Video* video = AddVideo(portal, upload, message, description);
     for (int32_t i = 0; i < tagCount; ++i)
         video->tags.push_back(In(tags[i]));
-    portal->videos.push_back(video);
     return video;
 }
 
@@ -721,12 +728,7 @@ EXPORT int32_t PORTAL_Dailymotion_uploadVideo(void* p, const char16_t* uri, cons
     Upload upload;
     if (!portal || !ReadUpload(portal, uri, upload))
         return PFALSE;
-    Video* video = new Video();
-    video->id = portal->NewId("video");
-    video->path = upload.path;
-    video->title = In(message);
-    video->description = In(description);
-    portal->videos.push_back(video);
+    AddVideo(portal, upload, message, description);
     return PTRUE;
 }
 
