@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using Portal;
 using Xunit;
 
@@ -98,6 +99,9 @@ namespace Tests
             Assert.Null(portal.GetLastErrorCode());
             portal.Logout();
             Assert.Equal(IntPtr.Zero, portal.Instance);
+            // Disposing again releases no second COM reference: a new one brings the count to 1, its release to 0.
+            portal.Dispose();
+            Assert.Equal(0, Marshal.Release(Marshal.GetIUnknownForObject(portal)));
         }
 
         [Theory]

@@ -57,13 +57,18 @@ namespace Portal
 		/// <summary>
 		/// Unregisters first so that no callback can arrive after the IUnknown is released.
 		/// Reversing these two steps would let the native side call back through a freed reference.
+		/// The IUnknown is released once; a second Dispose, as after Logout, leaves it alone.
 		/// </summary>
 		public override void Dispose()
 		{
 			// remove a callback function
 			PORTAL_PortalSetCallback(Instance, null, System.IntPtr.Zero);
 			// release a COM object through which callback references this object
-			Marshal.Release(thisComFunctionPointer);
+			if (thisComFunctionPointer != IntPtr.Zero)
+			{
+				Marshal.Release(thisComFunctionPointer);
+				thisComFunctionPointer = IntPtr.Zero;
+			}
 			base.Dispose();
 		}
 		
