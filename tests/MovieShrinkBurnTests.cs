@@ -160,6 +160,12 @@ namespace Tests
             AdavHandler.Instance.InitExtended();
             AdavHandler.Instance.UpdateDrives();
             Assert.Equal(1, AdavHandler.Instance.GetDriveCount());
+
+            // The plain init lists the drives as well.
+            AdavHandler.Instance.Deinit();
+            AdavHandler.Instance.Init();
+            AdavHandler.Instance.UpdateDrives();
+            Assert.Equal(1, AdavHandler.Instance.GetDriveCount());
         }
 
         /// <summary>

@@ -84,8 +84,9 @@ namespace MovieShrinkBurn
             MovieStudio.Interop.Moviestudio.Instance.OnAddProxyLogManager(Peru.LogManager.GetGlobalLogmanagerInstancePtr());
 
             // Must run before InitGUI, which reads AshLangManager.CurrentLanguage as set by
-            // setCurrentLanguage.
-            doOnStartup();
+            // setCurrentLanguage. A failed start stops here.
+            if (!doOnStartup())
+                return false;
 
             // The flag is true for any version state below Stable.
             MovieStudio.Interop.Moviestudio.Instance.InitGUI(Codeman.ApplicationName, Codeman.ProductNumber, Codeman.UpdateVersionShort, (Codeman.VersionState < Codeman.VersionStates.Stable), Codeman.WindowsRegistryKey, AshLangManager.CurrentLanguage.FullID);
@@ -120,7 +121,7 @@ namespace MovieShrinkBurn
             return true;
         }
 
-        void doOnStartup()
+        bool doOnStartup()
         {
             // Languages are loaded first so the localized text used later can resolve.
             initLangs();
@@ -130,11 +131,13 @@ namespace MovieShrinkBurn
             {
                 log.Warning("initCrashhandler error: " + ret);
                 this.Shutdown();
+                return false;
             }
 
             initDllMainApp();
             // Runs after initDllMainApp because it reads the stored setting through Moviestudio.
             setCurrentLanguage();
+            return true;
         }
         void initDllMainApp()
         {

@@ -370,7 +370,7 @@ namespace MovieShrinkBurn
 			{
 				try
 				{					
-					// A drive that fails to open is skipped silently so the remaining drives are
+					// A drive that fails to open is logged and skipped so the remaining drives are
 					// still listed.
 					using (Drive drive = AdavHandler.Instance.GetDrive(i))
 					{
@@ -402,8 +402,9 @@ namespace MovieShrinkBurn
 						}
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					log.Exception(ex);
 				}
 			}
             m_Worker = null;

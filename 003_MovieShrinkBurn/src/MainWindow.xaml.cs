@@ -695,7 +695,8 @@ namespace MovieShrinkBurn
 			m_updateFunctionBackgroundtimer.Start();
 		}
 
-		bool m_bBlockBackgroundUpdate = false;
+		volatile bool m_bBlockBackgroundUpdate = false;
+		private readonly object m_BackgroundUpdateLock = new object();
 		/// <summary>
 		/// Runs on a thread-pool thread, because System.Timers.Timer raises Elapsed off the UI
 		/// thread. Only the image choice happens here; every change to the Image elements is
@@ -713,17 +714,21 @@ namespace MovieShrinkBurn
 
 			// m_bBlockBackgroundUpdate stays set from here until the fade storyboard completes or
 			// the dispatched work fails. A second request that arrives in the meantime waits here
-			// in 10 ms steps instead of starting a crossfade over a running one.
-			while (m_bBlockBackgroundUpdate)
+			// in 10 ms steps instead of starting a crossfade over a running one; the lock lets
+			// only one waiter at a time take the flag.
+			lock (m_BackgroundUpdateLock)
 			{
-				System.Threading.Thread.Sleep(10);
+				while (m_bBlockBackgroundUpdate)
+				{
+					System.Threading.Thread.Sleep(10);
+				}
+				m_bBlockBackgroundUpdate = true;
 			}
-			m_bBlockBackgroundUpdate = true;
 
-			// Take the pending image and clear it. If it was null, fall back first to the default
-			// and then to the application resource, so the fade always has a target.
+			// Take the pending image; it stays pending, so a second waiter fades to the same image,
+			// which is then already shown. If it was null, fall back first to the default and then
+			// to the application resource, so the fade always has a target.
 			ImageSource source = m_newFunctionBackground;
-			m_newFunctionBackground = null;
 
 			if (source == null) source = m_defaultFunctionBackground;
 			if (source == null) source = (ImageSource)Application.Current.Resources["MovieShrinkBurn.MainBackground"];

@@ -61,7 +61,8 @@ namespace MovieShrinkBurn {
 
         /// <summary>
         /// Cancellation is cooperative: the worker clears m_backgroundPreviewUpdater itself when it
-        /// returns, and that is what this loop watches for.
+        /// returns (the completed handler does so for a worker that failed), and that is what this
+        /// loop watches for.
         /// </summary>
         private void stopPreviewWorker(bool waitUntilStopped) {
             if(this.m_backgroundPreviewUpdater != null && !this.m_backgroundPreviewUpdater.CancellationPending) {
@@ -185,8 +186,8 @@ namespace MovieShrinkBurn {
             if(bgWorker.CancellationPending) {
                 e.Cancel = true;
                 // Clearing the field here is the signal stopPreviewWorker waits for, so every
-                // return path must do it.
-                this.m_backgroundPreviewUpdater = null;
+                // return path must do it; a newer worker already in the field is left there.
+                Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
 
                 return;
             }
@@ -199,7 +200,7 @@ namespace MovieShrinkBurn {
 
                 if(bgWorker.CancellationPending) {
                     e.Cancel = true;
-                    this.m_backgroundPreviewUpdater = null;
+                    Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
 
                     return;
                 }
@@ -231,7 +232,7 @@ namespace MovieShrinkBurn {
 
                 if(bgWorker.CancellationPending) {
                     e.Cancel = true;
-                    this.m_backgroundPreviewUpdater = null;
+                    Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
 
                     return;
                 }
@@ -244,7 +245,7 @@ namespace MovieShrinkBurn {
                     720.0)) {
                     if(bgWorker.CancellationPending) {
                         e.Cancel = true;
-                        this.m_backgroundPreviewUpdater = null;
+                        Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
 
                         return;
                     }
@@ -260,15 +261,24 @@ namespace MovieShrinkBurn {
                 }
             }
 
-            this.m_backgroundPreviewUpdater = null;
+            Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
         }
 
         void m_backgroundPreviewUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            BackgroundWorker bgWorker = (BackgroundWorker)sender;
+            // A worker that threw never reached its own clearing of the field.
+            Interlocked.CompareExchange(ref this.m_backgroundPreviewUpdater, null, bgWorker);
+
+            // A failed render is logged and shows no preview.
+            if(e.Error != null) {
+                log.Exception(e.Error);
+            }
+
             // The none box is checked again because the user may have ticked it while the preview
-            // was rendering.
-            if(e.Cancelled == false) {
+            // was rendering. A worker asked to stop for a newer one shows nothing.
+            if(e.Cancelled == false && bgWorker.CancellationPending == false) {
                 if(this.noneTheme.IsChecked == false) {
-                    this.previewThemeImage.Source = (ImageSource)e.Result;
+                    this.previewThemeImage.Source = e.Error == null ? (ImageSource)e.Result : null;
 
                     if(this.previewThemeImage.Source == null) {
                         this.BeginStoryboard((Storyboard)this.Resources["FadeInNoPreview"]);

@@ -98,10 +98,9 @@ namespace MovieShrinkBurn {
             get { return m_selectedProfile; }
             set
             {
-                // The field is set before the list box. The selection handler that follows
-                // therefore sees no change and leaves the icons and size estimate as they are.
-                m_selectedProfile = value;
-                this.profileListBox.SelectedItem = m_selectedProfile;
+                // The selection handler that follows sets the field, unmarks the old icon, marks
+                // the new one and works out its size estimate.
+                this.profileListBox.SelectedItem = value;
             }
         }
 

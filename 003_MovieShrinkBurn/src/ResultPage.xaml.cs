@@ -37,12 +37,15 @@ namespace MovieShrinkBurn
             // Get path to windows explorer
             string windows = System.Environment.GetEnvironmentVariable("WINDIR");
 
-            // Open target folder with windows explorer
-            Process p = new Process();
-            p.StartInfo.FileName = windows + "\\explorer.exe";
-            // Quoted so that a path containing spaces reaches explorer as a single argument.
-            p.StartInfo.Arguments = "\"" + m_DirNativePath + "\"";
-            p.Start();
+            // Open target folder with windows explorer; disposing the Process object only
+            // releases its handle, explorer keeps running.
+            using (Process p = new Process())
+            {
+                p.StartInfo.FileName = windows + "\\explorer.exe";
+                // Quoted so that a path containing spaces reaches explorer as a single argument.
+                p.StartInfo.Arguments = "\"" + m_DirNativePath + "\"";
+                p.Start();
+            }
         }
 
         /// <summary>

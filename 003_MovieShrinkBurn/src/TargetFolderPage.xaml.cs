@@ -189,7 +189,11 @@ namespace MovieShrinkBurn
                 // Only local folders that still exist are restored. Any other scheme, or a folder
                 // that has been deleted, falls back to the videos folder.
                 if (lastDestinationFolderUri.Scheme.Equals("file") == true && Peru.System.FolderExists(lastDestinationFolderUri))
+                {
+                    if (defaultFolder != null) { defaultFolder.Dispose(); }
                     defaultFolder = new Peru.Uri(lastDestinationFolderName);
+                }
+                lastDestinationFolderUri.Dispose(); lastDestinationFolderUri = null;
             }
 
             // Enabled before SelectFolder, so the selection event it raises sets m_TargetUri and
@@ -437,10 +441,12 @@ namespace MovieShrinkBurn
         {
             Peru.Uri sFolder = treeviewItemEx.uri;
 
-            // SelectFolder raises the selection event, which sets the target. Errors are only
-            // logged.
-            try { m_FolderTreeControl.SelectFolder(sFolder); m_FolderTreeControl.Refresh(); }
+            // SelectFolder raises the selection event, which sets the target; as after creating a
+            // folder, the refresh that follows may not change it. Errors are only logged.
+            bool bDoUpdate = m_bDoUpdateProjectFolderOnSelect;
+            try { m_FolderTreeControl.SelectFolder(sFolder); m_bDoUpdateProjectFolderOnSelect = false; m_FolderTreeControl.Refresh(); }
             catch (Exception e) { log.Exception(e); }
+            finally { m_bDoUpdateProjectFolderOnSelect = bDoUpdate; }
         }
         #endregion
         

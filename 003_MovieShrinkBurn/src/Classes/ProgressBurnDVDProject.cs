@@ -183,8 +183,8 @@ namespace MovieShrinkBurn.Classes
                     }
                     else
                     {
-                        // Autoplay is cancelled around the burn. If EraseDisc or BurnDVD throws,
-                        // StopCancelAutoplay is skipped.
+                        // Autoplay is cancelled around the burn; the finally below restores it, also
+                        // when the check, EraseDisc or BurnDVD throws.
                         MovieStudio.Interop.Moviestudio.Instance.StartCancelAutoplay();
 
                         m_BurnProgressItem.StartBurnPhase();
@@ -197,14 +197,17 @@ namespace MovieShrinkBurn.Classes
                         // A disc that already holds data is erased before it is burned.
                         if (bExists) encoder.EraseDisc(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject);
                         encoder.BurnDVD(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sDiscTitle, m_fWriteSpeed);
-
-                        MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                     }
                 }
                 catch (Exception Ex)
                 {
                     log.Exception(Ex);
                     bSucces = false;
+                }
+                finally
+                {
+                    if (!m_bCopyToFolder)
+                        MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                 }
             }
 

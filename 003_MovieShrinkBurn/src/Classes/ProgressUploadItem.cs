@@ -154,24 +154,27 @@ namespace MovieShrinkBurn.Classes
                     }
 
                     string output;
-                    bResult = progress.Convert(m_Profile, targetUri, out output);
+                    // Each item keeps its own result while it runs; the shared bResult is only
+                    // written once the item is done.
+                    bool bItemResult = progress.Convert(m_Profile, targetUri, out output);
                     // Each item uploads its own converted file.
                     Peru.Uri outputUri = new Peru.Uri(output);
 
-                    if (bResult)
+                    if (bItemResult)
                     {
                         progress.Phase = EncoderPhases.EncoderPhase.Uploading;
 
                         // Any other portal name skips the upload and keeps the conversion result.
                         if (m_portal.Equals("youtube"))
                         {
-                            doYoutubeUpload(ref bResult, progress, outputUri);
+                            doYoutubeUpload(ref bItemResult, progress, outputUri);
                         }
                         else if (m_portal.Equals("dailymotion"))
                         {
-                            doDailymotionUpload(ref bResult, progress, outputUri);
+                            doDailymotionUpload(ref bItemResult, progress, outputUri);
                         }
                     }
+                    bResult = bItemResult;
 
                     if (bDeleteTargetUri)
                     {
@@ -245,6 +248,8 @@ namespace MovieShrinkBurn.Classes
                 bLoginSuccessful = portal.Login(IntPtr.Zero);
             }));
 
+            // A failed or cancelled login means no upload, so the item fails.
+            bResult = bLoginSuccessful;
             if (bLoginSuccessful)
             {
                 List<string> tags = new List<string>();
@@ -283,6 +288,7 @@ namespace MovieShrinkBurn.Classes
                 bLoginSuccessful = portal.Login(IntPtr.Zero);
             }));
 
+            bResult = bLoginSuccessful;
             if (bLoginSuccessful)
             {
                 List<string> tags = new List<string>();

@@ -243,7 +243,7 @@ namespace MovieShrinkBurn.Classes
                     if (m_bCopyToFolder == false)
                     {
                         // Autoplay cancelling stays active only while the disc is erased and
-                        // burned. If an exception is thrown, StopCancelAutoplay is skipped.
+                        // burned; the finally below stops it, also when an exception is thrown.
                         MovieStudio.Interop.Moviestudio.Instance.StartCancelAutoplay();
 
                         m_BurnProgressItem.StartBurnPhase();
@@ -262,14 +262,17 @@ namespace MovieShrinkBurn.Classes
                             encoder.EraseDisc(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject);
                         }
                         encoder.BurnBluray(Adav2.Interop.ADAV.ADAVObject, m_selectedDrive.ADAVDriveObject, m_TempTargetFolderURI, m_sDiscTitle, m_fWriteSpeed);
-
-                        MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                     }
                 }
                 catch (Exception exp)
                 {
                     log.Exception(exp);
                     encodingOk = false;
+                }
+                finally
+                {
+                    if (m_bCopyToFolder == false)
+                        MovieStudio.Interop.Moviestudio.Instance.StopCancelAutoplay();
                 }
             }
 

@@ -132,50 +132,51 @@ namespace MovieShrinkBurn.Classes {
 
 		public static void SetRegistryValue(string valueName, string value) {
 			//Registry			
-			RegistryKey myKey = Registry.CurrentUser.CreateSubKey(Codeman.WindowsRegistryKey);
-			myKey.SetValue(valueName, value);
+			using (RegistryKey myKey = Registry.CurrentUser.CreateSubKey(Codeman.WindowsRegistryKey)) {
+				myKey.SetValue(valueName, value);
+			}
 		}
 
 		public static string GetRegistryStringValue(string valueName, string defaultValue) {
 
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey);
-
-			if (myKey != null) {
-				return (string)myKey.GetValue(valueName, defaultValue);
-			}
-			else {
-				// A missing key returns an empty string, not defaultValue.
-				return "";
+			using (RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey)) {
+				if (myKey != null) {
+					return (string)myKey.GetValue(valueName, defaultValue);
+				}
+				else {
+					// A missing key returns an empty string, not defaultValue.
+					return "";
+				}
 			}
 		}
 
 		public static bool GetRegistryBooleanValue(string valueName, string defaultValue) {
 
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey);
-
-			if (myKey == null) {
-				// A missing key returns false whatever the default says; a stored value that is
-				// not a boolean string throws.
-				return false;
-			}
-			else {
-				return Convert.ToBoolean(myKey.GetValue(valueName, defaultValue));
+			using (RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey)) {
+				if (myKey == null) {
+					// A missing key returns false whatever the default says; a stored value that is
+					// not a boolean string throws.
+					return false;
+				}
+				else {
+					return Convert.ToBoolean(myKey.GetValue(valueName, defaultValue));
+				}
 			}
 		}
 
 		public static double GetRegistryDoubleValue(string valueName, double fDefaultValue) {
 
-			RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey);
-
-			if (myKey == null) {
-				return fDefaultValue;
-			} else {
-				// Written and read with the current culture, so a value saved under another
-				// decimal separator can fail to parse.
-				string sDefaultValue = fDefaultValue.ToString();
-				string sValue = (string)myKey.GetValue(valueName, sDefaultValue);
-				double fResult = Convert.ToDouble(sValue);
-				return fResult;
+			using (RegistryKey myKey = Registry.CurrentUser.OpenSubKey(Codeman.WindowsRegistryKey)) {
+				if (myKey == null) {
+					return fDefaultValue;
+				} else {
+					// Written and read with the current culture, so a value saved under another
+					// decimal separator can fail to parse.
+					string sDefaultValue = fDefaultValue.ToString();
+					string sValue = (string)myKey.GetValue(valueName, sDefaultValue);
+					double fResult = Convert.ToDouble(sValue);
+					return fResult;
+				}
 			}
 		}
 
@@ -191,7 +192,7 @@ namespace MovieShrinkBurn.Classes {
         /// </summary>
         public static T FindAnchestor<T>(this DependencyObject current, bool bReturnTopMost = false)
         where T : DependencyObject {
-            do {
+            while (current != null) {
                 if (current is T) {
                     // We found a match
 
@@ -211,7 +212,6 @@ namespace MovieShrinkBurn.Classes {
                 // We still didn't find a match
                 current = VisualTreeHelper.GetParent(current);
             }
-            while (current != null);
 
             // We've reached the end of the logical tree
             return null;

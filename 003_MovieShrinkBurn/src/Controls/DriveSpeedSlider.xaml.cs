@@ -115,7 +115,7 @@ namespace MovieShrinkBurn.Controls
         /// Identifies the <see cref="Speeds"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty SpeedsProperty = DependencyProperty.Register(
-            "Speeds", typeof(IEnumerable<double>), typeof(DriveSpeedSlider),
+            "Speeds", typeof(ObservableCollection<double>), typeof(DriveSpeedSlider),
             new PropertyMetadata(null, new PropertyChangedCallback(OnSpeedsChanged)));
 
         /// <summary>
@@ -137,8 +137,8 @@ namespace MovieShrinkBurn.Controls
         {
             DriveSpeedSlider slider = (DriveSpeedSlider)d;
 
-            // Values that are not an ObservableCollection<double>, and null, are neither
-            // subscribed nor trigger a rebuild here.
+            // Only the collections are subscribed; every new value, null included, rebuilds the
+            // labels.
             ObservableCollection<double> oldContent = e.OldValue as ObservableCollection<double>;
             if (oldContent != null)
             {
@@ -151,16 +151,15 @@ namespace MovieShrinkBurn.Controls
             if (newContent != null)
             {
                 newContent.CollectionChanged += slider.SpeedsCollection_CollectionChanged;
-
-
-                // Reset slider contents.
-                slider.Dispatcher.BeginInvoke(new Action<DriveSpeedSlider>(
-                    delegate(DriveSpeedSlider _ctrl)
-                    {
-                        _ctrl.UpdateTickLabels();
-                    }
-                ), slider);
             }
+
+            // Reset slider contents.
+            slider.Dispatcher.BeginInvoke(new Action<DriveSpeedSlider>(
+                delegate(DriveSpeedSlider _ctrl)
+                {
+                    _ctrl.UpdateTickLabels();
+                }
+            ), slider);
         }
 
         /// <summary>

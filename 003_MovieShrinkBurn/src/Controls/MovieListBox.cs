@@ -191,7 +191,7 @@ namespace MovieShrinkBurn.Controls
                 this.dragStartPoint = e.GetPosition(this);
                 this.m_draggedItem = (e.OriginalSource as DependencyObject).FindAnchestor<MovieListBoxItem>(false);
             }
-            base.OnMouseLeftButtonDown(e);
+            base.OnPreviewMouseLeftButtonDown(e);
         }
 
         protected override void OnPreviewMouseMove(MouseEventArgs e)

@@ -108,10 +108,11 @@ namespace MovieShrinkBurn.Controls
             if (reorderMark != null)
             {
                 // The reorder mark starts collapsed and then follows the AllowReorder value of the
-                // enclosing MovieListBox; with no such ancestor the binding fails and the mark
-                // stays collapsed.
+                // enclosing MovieListBox; with no such ancestor the binding fails and falls back to
+                // collapsed.
                 reorderMark.Visibility = Visibility.Collapsed;
                 Binding v = new Binding("AllowReorder");
+                v.FallbackValue = Visibility.Collapsed;
                 v.RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor);
                 v.RelativeSource.AncestorType = typeof(MovieListBox);
                 v.Converter = new BooleanToVisibilityConverter();

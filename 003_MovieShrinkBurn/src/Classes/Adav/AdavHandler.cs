@@ -52,6 +52,8 @@ namespace MovieShrinkBurn.Classes.Adav {
                 return;
 
             ADAV.Init(Moviestudio.Instance.License, false);
+            m_bIsInitialized = true;
+            m_bInitExtended = false;
             log.Info("AdavHandler - Init()");
         }
 

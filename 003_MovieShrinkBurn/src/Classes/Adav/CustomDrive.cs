@@ -479,19 +479,27 @@ namespace MovieShrinkBurn.Classes.Adav
                 return;
             }
 
-            ReloadWorkerResult reloadWorkerResult = e.Result as ReloadWorkerResult;
+            // A reload that failed is logged and handled like one that found no disc.
+            if (e.Error != null)
+                log.Exception(e.Error);
+            ReloadWorkerResult reloadWorkerResult = e.Error == null ? e.Result as ReloadWorkerResult : null;
             UpdateControls(reloadWorkerResult);
 
             IsLoading = false;
         }
 
+        /// <summary>
+        /// Holds the same lock as DisposeInstance, so the drive is never disposed while it is used
+        /// here; a worker that starts after Dispose leaves the released drive alone.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void worker_ReloadWorkerDoWork(object sender, DoWorkEventArgs e)
         {
             ReloadWorkerParameter reloadWorkerParameter = e.Argument as ReloadWorkerParameter;
             // Stays null when there is no disc. UpdateControls then leaves the speed list empty.
             e.Result = null;
 
-            if (reloadWorkerParameter != null && reloadWorkerParameter.Drive != null)
+            if (!m_bIsDisposed && reloadWorkerParameter != null && reloadWorkerParameter.Drive != null)
             {            
                 Drive drive = reloadWorkerParameter.Drive;
                 ReloadWorkerResult reloadWorkerResult = new ReloadWorkerResult(drive.Path);
@@ -530,7 +538,8 @@ namespace MovieShrinkBurn.Classes.Adav
 
         /// <summary>
         /// Synchronized locks on this instance, so Dispose and the finalizer never clean up at the
-        /// same time. m_bIsDisposed turns any second call into a no-op.
+        /// same time, nor while a reload worker uses the drive. m_bIsDisposed turns any second call
+        /// into a no-op.
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
         protected void DisposeInstance()

@@ -51,8 +51,8 @@ namespace MovieShrinkBurn.Classes.ValueConverter
                 int minutes = (int)((dSeconds - hours * 60 * 60) / 60);
 
                 string sZeit = "";
-                // Minutes of 0 or 1 select the "and a minute" text.
-                if (hours >= 1 && minutes <= 1)
+                // Exactly one minute selects the "and a minute" text.
+                if (hours >= 1 && minutes == 1)
                 {
                     sZeit = Lang._("MovieShrinkBurn.Valueconveter.SecondsToDisplayTimeConverter.hoursminute", "%HOURS% hours and a minute");
                 }

@@ -236,25 +236,23 @@ namespace MovieShrinkBurn.Controls.Dialog {
 
 
         protected virtual void m_okButton_MouseButtonUp(object sender, RoutedEventArgs e) {
-            // Any subscriber that returns false keeps the dialog open; with several subscribers,
-            // only the last return value counts.
-            if(m_dlgCanClosHandler != null && m_dlgCanClosHandler(false) == false) {
+            // Any subscriber that returns false keeps the dialog open, whatever the others return.
+            if(m_dlgCanClosHandler != null && Array.Exists(m_dlgCanClosHandler.GetInvocationList(), handler => ((BaseDialogCanCloseHandler)handler)(false) == false)) {
                 return;
             }
 
+            // Setting DialogResult closes the modal dialog.
             this.DialogResult = true;
             this.Result = true;
-            this.Close();
         }
 
         protected virtual void m_cancelButton_MouseButtonUp(object sender, RoutedEventArgs e) {
-            if(m_dlgCanClosHandler != null && m_dlgCanClosHandler(true) == false) {
+            if(m_dlgCanClosHandler != null && Array.Exists(m_dlgCanClosHandler.GetInvocationList(), handler => ((BaseDialogCanCloseHandler)handler)(true) == false)) {
                 return;
             }
 
             this.DialogResult = false;
             this.Result = false;
-            this.Close();
         }
 
         protected void setOkButtonAsDefault(bool bIsDefault) {
