@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
