@@ -112,8 +112,7 @@ namespace Portal
         {
             // defaultValue goes to the native side, which decides what to return when the
             // parameter is unset.
-            IntPtr value = PORTAL_PortalGetParam(Instance, (int)name, defaultValue);
-            return Utils.getStringFromIntPtr(value);
+            return Utils.getStringFromIntPtr(PORTAL_PortalGetParam(Instance, (int)name, defaultValue));
         }
 		
        	public bool Login(IntPtr parentWindow)

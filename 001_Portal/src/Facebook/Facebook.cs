@@ -43,8 +43,7 @@ namespace Portal.Facebook
         {
             // A null native pointer is not checked here, unlike the album and photo calls, so
             // GetPostsResult receives whatever the native call returns.
-            var result = new GetPostsResult(PORTAL_Facebook_getPosts(Instance));
-            return result;
+            return new GetPostsResult(PORTAL_Facebook_getPosts(Instance));
         }
 
         /// <summary>
@@ -64,8 +63,7 @@ namespace Portal.Facebook
             if (albumResult == IntPtr.Zero)
                 throw new PortalException("could not create album");
 
-            var album = new Album(albumResult);
-            return album;
+            return new Album(albumResult);
         }
 
         /// <summary>
@@ -84,8 +82,7 @@ namespace Portal.Facebook
             if (albumListResult == IntPtr.Zero)
                 throw new PortalException("could not fetch album list");
 
-            var albumList = new AlbumList(albumListResult);
-            return albumList;
+            return new AlbumList(albumListResult);
         }
 
         /// <summary>
@@ -99,8 +96,7 @@ namespace Portal.Facebook
             if (photoResult == IntPtr.Zero)
                 throw new PortalException("could not upload photo");
 
-            var photo = new Photo(photoResult);
-            return photo;
+            return new Photo(photoResult);
         }
     }
 }

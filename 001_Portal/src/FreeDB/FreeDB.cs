@@ -26,8 +26,7 @@ namespace Portal.FreeDB
         {
             // The returned handle is wrapped without a zero check, so a failed native create
             // yields a Query around a zero handle.
-            IntPtr qPtr = PORTAL_FreeDB_CreateQuery(instance);
-            return new Query(qPtr);
+            return new Query(PORTAL_FreeDB_CreateQuery(instance));
         }
 
         public QueryResponse Query(Query query)
