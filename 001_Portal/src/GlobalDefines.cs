@@ -5,8 +5,8 @@ namespace Portal {
     class GlobalDefines
     {
         /// <summary>
-        /// Every DllImport in the wrapper loads this library name, so renaming the native binary
-        /// means changing only this constant.
+        /// The native library that the wrapper's DllImports load; some of them name it through
+        /// this constant, the others spell it out.
         /// </summary>
         public const string DllName = "portal.dll";
     }
