@@ -88,11 +88,11 @@ namespace Amf2_Mediainfo.Interop
         public MediaFile(Peru.Uri uri)
             : base(IntPtr.Zero)
         {
-           this.instance = amf2_mediainfo_createMediaFile(((object)uri).ToString());
+           this.instance = amf2_mediainfo_createMediaFile(uri.ToString());
            // A zero handle means the native side could not open or parse the URI, so the
            // constructor throws instead of leaving an unusable object.
            if (this.instance == IntPtr.Zero)
-               throw new Exception("could not create mediafile object for uri: " + ((object)uri).ToString());
+               throw new Exception("could not create mediafile object for uri: " + uri.ToString());
         }
         public double Duration
         {

@@ -17,13 +17,11 @@ namespace Amf2_Mediainfo.Interop
 
         public static string FetchMediaInfoForLogging(Peru.Uri uri)
         {
-            // The casts to BaseObject make this a null check through the base type's comparison
-            // rather than one on Uri.
-            if ((Peru.BaseObject)uri == (Peru.BaseObject)null)
+            if (uri == null)
                 return string.Empty;
 
             //call the native method
-            IntPtr ptr = amf2_mediainfo_fetchMediaInfoForLogging(((object)uri).ToString());
+            IntPtr ptr = amf2_mediainfo_fetchMediaInfoForLogging(uri.ToString());
             
             //take a copy of the string
             if (ptr == IntPtr.Zero)
