@@ -18,8 +18,8 @@ namespace MovieShrinkBurn.Classes.Adav
 
         private ObservableCollection<CustomDrive> m_aDrives = new ObservableCollection<CustomDrive>();
 
-        private string m_sTitle = String.Empty;
         private string m_sDiscTitle = String.Empty;
+        private string m_sDiscTitleMenu = String.Empty;
 
         private CustomDrive m_selectedDrive = null;
 
@@ -57,8 +57,8 @@ namespace MovieShrinkBurn.Classes.Adav
         {
             // The disc title and the menu title start from the same localized default and can then
             // be edited separately.
-            m_sTitle = Ash_Lang2.Interop.Lang.@_("MovieShrinkBurn.Adav.BurningData.DefaultDiscTitle", "My Disc");
-            m_sDiscTitle = m_sTitle;
+            m_sDiscTitle = Ash_Lang2.Interop.Lang.@_("MovieShrinkBurn.Adav.BurningData.DefaultDiscTitle", "My Disc");
+            m_sDiscTitleMenu = m_sDiscTitle;
 
             string sLastTextID = utils.GetRegistryStringValue(GlobalDefines.REG_LASTMENUTHEMEN_TEXTID, "");
             string sLastTextOriginal = utils.GetRegistryStringValue(GlobalDefines.REG_LASTMENUTHEMEN_TEXTORIGINAL, "");
@@ -202,19 +202,19 @@ namespace MovieShrinkBurn.Classes.Adav
 
         public string DiscTitle
         {
-            get { return m_sTitle; }
+            get { return m_sDiscTitle; }
             set
             {
-                m_sTitle = value;
+                m_sDiscTitle = value;
                 OnPropertyChanged("DiscTitle");
             }
         }
         public string DiscTitleMenu
         {
-            get { return m_sDiscTitle; }
+            get { return m_sDiscTitleMenu; }
             set
             {
-                m_sDiscTitle = value;
+                m_sDiscTitleMenu = value;
                 OnPropertyChanged("DiscTitleMenu");
             }
         }
