@@ -24,7 +24,7 @@ namespace MovieShrinkBurn.Classes.Adav
         private CustomDrive m_selectedDrive = null;
 
         private double m_fSelectedWriteSpeed = 0.0;
-        private bool m_IsReaseDisc;
+        private bool m_IsEraseDisc;
 
         private ThemeItem m_SelectedMenuTheme = null;
         private bool m_IsNoneThemeChecked;
@@ -220,8 +220,8 @@ namespace MovieShrinkBurn.Classes.Adav
         }
         public bool IsEraseDisc
         {
-            get { return m_IsReaseDisc; }
-            set { m_IsReaseDisc = value; }
+            get { return m_IsEraseDisc; }
+            set { m_IsEraseDisc = value; }
         }
         public ThemeItem SelectedMenuTheme
         {
