@@ -17,7 +17,7 @@ namespace MovieShrinkBurn.Classes
 
         private string[] folder;
 
-        private List<string> picturePathes = new List<string>();
+        private List<string> moviePathes = new List<string>();
         /// <summary>
         /// Shared by all instances and filled once on first use.
         /// </summary>
@@ -65,7 +65,7 @@ namespace MovieShrinkBurn.Classes
                                     // one bad folder does not stop the scan.
                                     if (isValidExtension(info.Extension) && !info.Name.StartsWith("$"))
                                     {
-                                        picturePathes.Add(fileList[j]);
+                                        moviePathes.Add(fileList[j]);
                                     }
                                 }
                             }
@@ -88,7 +88,7 @@ namespace MovieShrinkBurn.Classes
                             FileInfo info = new FileInfo(single);
                             if (isValidExtension(info.Extension) && !info.Name.StartsWith("$"))
                             {
-                                picturePathes.Add(single);
+                                moviePathes.Add(single);
                             }
                         }
                         catch (Exception ex)
@@ -101,7 +101,7 @@ namespace MovieShrinkBurn.Classes
                 }
             }
 
-            return picturePathes;
+            return moviePathes;
         }
 
         /// <summary>
