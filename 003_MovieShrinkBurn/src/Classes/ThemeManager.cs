@@ -27,10 +27,10 @@ namespace MovieShrinkBurn.Classes
 			}
 			m_ThemeManager = new MovieStudio.Interop.ThemeXml.ThemeManager();
 			m_ThemeManager.ScanPath(AppInfo.Instance.ThemesPath);
-			for (int ThemeCount = 0; ThemeCount < m_ThemeManager.ThemeCount; ThemeCount++)
+			for (int themeIndex = 0; themeIndex < m_ThemeManager.ThemeCount; themeIndex++)
 			{
 				// Each theme is disposed as soon as its fields are read into a ThemeItem.
-				using (MovieStudio.Interop.ThemeXml.ThemeXml theme = m_ThemeManager.GetTheme(ThemeCount))
+				using (MovieStudio.Interop.ThemeXml.ThemeXml theme = m_ThemeManager.GetTheme(themeIndex))
 				{
 					m_ThemeItems.Add(new ThemeItem(theme.TextID, theme.DefaultText, theme.PreviewURI, theme.ThemeURI));
 				}
