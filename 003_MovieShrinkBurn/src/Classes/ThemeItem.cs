@@ -15,11 +15,11 @@ namespace MovieShrinkBurn.Classes
     ImageSource m_PreviewImage = null;
     Peru.Uri m_ThemeUri = null;
 
-    public ThemeItem(string textId, string textOriginal, Peru.Uri previewImage, Peru.Uri themeUri)
+    public ThemeItem(string textId, string textOriginal, Peru.Uri previewImageUri, Peru.Uri themeUri)
     {
       m_TextId = textId;
       m_TextOriginal = textOriginal;
-      m_PreviewImageUri = previewImage;
+      m_PreviewImageUri = previewImageUri;
       m_ThemeUri = themeUri;
 
       // The translation is looked up once here. Later reads of TranslatedText return this stored
