@@ -36,11 +36,11 @@ namespace MovieShrinkBurn.Classes
 			m_IconNameOriginal = format.IconName;
 
 			// create DARK icon name
-			int dp = m_IconName.LastIndexOf('.');
+			int lastIndex = m_IconName.LastIndexOf('.');
 			// The dark name is formed by inserting "_dark" before the last dot, e.g. "dvd.png"
 			// becomes "dvd_dark.png". IconName must contain a dot, since -1 from LastIndexOf makes
 			// Insert throw.
-			m_IconNameDark = m_IconName.Insert(dp, "_dark");
+			m_IconNameDark = m_IconName.Insert(lastIndex, "_dark");
 		}
 
 		/// <summary>
