@@ -67,11 +67,11 @@ namespace MovieShrinkBurn.Classes
 						m_PixelAspectNum = m_Width;
 						m_PixelAspectDen = m_Height;
 
-					    double ratiof = ((double)(videoSource.PixelAspectNum * videoSource.Height)) / (videoSource.PixelAspectDen * videoSource.Width);
+					    double pixelAspect = ((double)(videoSource.PixelAspectNum * videoSource.Height)) / (videoSource.PixelAspectDen * videoSource.Width);
 					    // The width and height cancel out, so ratio equals the source's
 					    // PixelAspectNum / PixelAspectDen. For example, 16/9 gives 1.778, which is
 					    // above 1.556 and so counts as 16:9.
-					    double ratio = (videoSource.Width * ratiof) / videoSource.Height;
+					    double ratio = (videoSource.Width * pixelAspect) / videoSource.Height;
 
 					    if (ratio >= 0 && ratio <= ratio169Min+ratioCheckDelta)
 					    {
