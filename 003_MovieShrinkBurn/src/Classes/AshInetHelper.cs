@@ -52,11 +52,11 @@ namespace MovieShrinkBurn.Classes
           // icon.
           try
           {
-            BitmapImage mi = new BitmapImage();
-            mi.BeginInit();
-            mi.UriSource = new Uri(sIconUri, System.UriKind.Absolute);
-            mi.EndInit();
-            Image iw = new Image {Source = mi};
+            BitmapImage bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.UriSource = new Uri(sIconUri, System.UriKind.Absolute);
+            bitmap.EndInit();
+            Image iw = new Image {Source = bitmap};
             item.Icon = iw;
           }
           catch (Exception ex)
