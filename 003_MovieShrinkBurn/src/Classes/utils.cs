@@ -125,9 +125,7 @@ namespace MovieShrinkBurn.Classes {
 				}
 			}
 	
-			Peru.Uri targetUri = Pathes.NativePathToUri(sNewPath);
-	
-			return targetUri;
+			return Pathes.NativePathToUri(sNewPath);
 		}
 
 		public static void SetRegistryValue(string valueName, string value) {
@@ -174,8 +172,7 @@ namespace MovieShrinkBurn.Classes {
 					// decimal separator can fail to parse.
 					string sDefaultValue = fDefaultValue.ToString();
 					string sValue = (string)myKey.GetValue(valueName, sDefaultValue);
-					double fResult = Convert.ToDouble(sValue);
-					return fResult;
+					return Convert.ToDouble(sValue);
 				}
 			}
 		}

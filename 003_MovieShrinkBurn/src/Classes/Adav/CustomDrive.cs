@@ -142,8 +142,7 @@ namespace MovieShrinkBurn.Classes.Adav
             get
             {
                 // For example, "E:\ ( DriveName )".
-                string display = String.Format("{0} ( {1} )", Path, Name);
-                return display;
+                return String.Format("{0} ( {1} )", Path, Name);
             }
         }
 

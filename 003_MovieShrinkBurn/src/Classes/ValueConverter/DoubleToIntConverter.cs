@@ -16,8 +16,7 @@ namespace MovieShrinkBurn.Classes.ValueConverter {
 
             // Adds 0.5, then truncates toward zero: 2.5 becomes 3 and 2.4 becomes 2, but -2.7
             // becomes -2.
-            int val = (int)((double)value + 0.5);
-            return val;
+            return (int)((double)value + 0.5);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
