@@ -56,8 +56,7 @@ namespace MovieShrinkBurn.Classes
             bitmap.BeginInit();
             bitmap.UriSource = new Uri(sIconUri, System.UriKind.Absolute);
             bitmap.EndInit();
-            Image iw = new Image {Source = bitmap};
-            item.Icon = iw;
+            item.Icon = new Image {Source = bitmap};
           }
           catch (Exception ex)
           {

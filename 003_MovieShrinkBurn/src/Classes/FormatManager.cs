@@ -25,9 +25,7 @@ namespace MovieShrinkBurn.Classes
     ObservableCollection<MediaFormat> m_ConvertFormats = new ObservableCollection<MediaFormat>();
     public FormatManager()
     {
-      Peru.Uri ProfilePath = AppInfo.Instance.ProfileBasePath;
-
-      using (MediaFormats formats = new MediaFormats(ProfilePath))
+      using (MediaFormats formats = new MediaFormats(AppInfo.Instance.ProfileBasePath))
       {
         for (int i = 0; i < formats.FormatCount; i++)
         {

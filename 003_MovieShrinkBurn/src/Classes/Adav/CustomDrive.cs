@@ -511,9 +511,7 @@ namespace MovieShrinkBurn.Classes.Adav
 
                 if (drive.HasDisc)
                 {
-                    ReadOnlyCollection<double> writeSpeeds = null;
-                    writeSpeeds = drive.Disc.GetWriteSpeeds(DriveSpeedUnits.Drivespeedunits_x);
-                    reloadWorkerResult.DriveSpeeds = writeSpeeds;
+                    reloadWorkerResult.DriveSpeeds = drive.Disc.GetWriteSpeeds(DriveSpeedUnits.Drivespeedunits_x);
 
                     e.Result = reloadWorkerResult;
                 }
