@@ -53,31 +53,31 @@ namespace MovieShrinkBurn.Classes
         {
             add
             {
-                ProgressAbortHandler ph2;
+                ProgressAbortHandler snapshot;
                 // Lock-free subscribe: the combined delegate is only stored if the field still
                 // holds the snapshot it was built from. Otherwise the loop retries with the newer
                 // value.
                 ProgressAbortHandler isProgressAbortHandler = this.IsProgressAbortHandler;
                 do
                 {
-                    ph2 = isProgressAbortHandler;
-                    ProgressAbortHandler value2 = (ProgressAbortHandler)Delegate.Combine(ph2, value);
-                    isProgressAbortHandler = Interlocked.CompareExchange<ProgressAbortHandler>(ref this.IsProgressAbortHandler, value2, ph2);
+                    snapshot = isProgressAbortHandler;
+                    ProgressAbortHandler combined = (ProgressAbortHandler)Delegate.Combine(snapshot, value);
+                    isProgressAbortHandler = Interlocked.CompareExchange<ProgressAbortHandler>(ref this.IsProgressAbortHandler, combined, snapshot);
                 }
-                while (isProgressAbortHandler != ph2);
+                while (isProgressAbortHandler != snapshot);
             }
             remove
             {
-                ProgressAbortHandler ph2;
+                ProgressAbortHandler snapshot;
                 // Same compare-and-retry loop as add, so a concurrent add or remove is never lost.
                 ProgressAbortHandler isProgressAbortHandler = this.IsProgressAbortHandler;
                 do
                 {
-                    ph2 = isProgressAbortHandler;
-                    ProgressAbortHandler handler3 = (ProgressAbortHandler)Delegate.Remove(ph2, value);
-                    isProgressAbortHandler = Interlocked.CompareExchange<ProgressAbortHandler>(ref this.IsProgressAbortHandler, handler3, ph2);
+                    snapshot = isProgressAbortHandler;
+                    ProgressAbortHandler remaining = (ProgressAbortHandler)Delegate.Remove(snapshot, value);
+                    isProgressAbortHandler = Interlocked.CompareExchange<ProgressAbortHandler>(ref this.IsProgressAbortHandler, remaining, snapshot);
                 }
-                while (isProgressAbortHandler != ph2);
+                while (isProgressAbortHandler != snapshot);
             }
         }
 
