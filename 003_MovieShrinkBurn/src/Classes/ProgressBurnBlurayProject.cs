@@ -47,7 +47,7 @@ namespace MovieShrinkBurn.Classes
         private static int m_nMenuItemsPerPage = 3;
         private Uri m_MenuThemeUri;
         private double m_CompleteEncodeProgress;
-        private double m_bCompleteBurnProgress;
+        private double m_CompleteBurnProgress;
 
         public event ProgressAbortHandler IsProgressAbort
         {
@@ -299,7 +299,7 @@ namespace MovieShrinkBurn.Classes
                     progress = 0;
 
                 m_BurnProgressItem.Progress = progress;
-                m_bCompleteBurnProgress = progress;
+                m_CompleteBurnProgress = progress;
 
                 // The abort handler must have a subscriber, because calling it with none throws.
                 m_RunAbort = IsProgressAbortHandler();
@@ -413,7 +413,7 @@ namespace MovieShrinkBurn.Classes
                 else
                 {
                     progress += 0.8 * m_CompleteEncodeProgress;
-                    progress += 0.2 * m_bCompleteBurnProgress;
+                    progress += 0.2 * m_CompleteBurnProgress;
                 }
                 return progress;
             }

@@ -44,7 +44,7 @@ namespace MovieShrinkBurn.Classes
         private ProgressBaseItem m_muxingItem;
         private Peru.Uri m_MenuThemeUri;
         private double m_CompleteEncodeProgress;
-        private double m_bCompleteBurnProgress;
+        private double m_CompleteBurnProgress;
 
         // constructors
 
@@ -233,7 +233,7 @@ namespace MovieShrinkBurn.Classes
                 // empty.
                 if (progress0 < 0) progress0 = 0;
                 m_BurnProgressItem.Progress = progress0;
-                m_bCompleteBurnProgress = progress0;
+                m_CompleteBurnProgress = progress0;
 
                 // Must be set, since it is called without a null check. Returning false asks the
                 // encoder to stop.
@@ -333,7 +333,7 @@ namespace MovieShrinkBurn.Classes
                 else
                 {
                     completeProgress += 0.8 * m_CompleteEncodeProgress;
-                    completeProgress += 0.2 * m_bCompleteBurnProgress;
+                    completeProgress += 0.2 * m_CompleteBurnProgress;
                 }
                 return completeProgress;
             }
