@@ -155,10 +155,9 @@ namespace MovieShrinkBurn.Classes
                 //intermediate
                 int menuPageCount = getMenuPageCount();
                 string msgIntermediateFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem.Intermediate", "%ITEM% for menu page");
-                string msg_intermediate = msgIntermediateFormat;
                 for (int i = 0; i < m_MovieItems.Count; i++)
                 {
-                    string msg = msg_intermediate.Replace("%ITEM%", m_MovieItems[i].Label);
+                    string msg = msgIntermediateFormat.Replace("%ITEM%", m_MovieItems[i].Label);
                     ProgressBaseItem progressBaseItem = new ProgressBaseItem(null, msg, count);
                     m_ProgressList.Add(progressBaseItem);
                     count++;
@@ -166,10 +165,9 @@ namespace MovieShrinkBurn.Classes
 
                 //menu page
                 string msgPageFormat = Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem", "Menu page %NUMBER%");
-                string msg_page = msgPageFormat;
                 for (int i = 1; i <= menuPageCount; i++)
                 {
-                    string msg = msg_page.Replace("%NUMBER%", i.ToString());
+                    string msg = msgPageFormat.Replace("%NUMBER%", i.ToString());
                     ProgressBaseItem progressBaseItem = new ProgressBaseItem(null, msg, count);
                     m_ProgressList.Add(progressBaseItem);
                     count++;
