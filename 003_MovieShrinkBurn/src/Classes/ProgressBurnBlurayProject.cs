@@ -118,17 +118,17 @@ namespace MovieShrinkBurn.Classes
 
             //check pal/ntsc
             //more pal -> pal
-            int ptc = 0;
-            int ntscc = 0;
+            int palCount = 0;
+            int ntscCount = 0;
             m_bIsPal = false;
             int count = 0;
             foreach (MovieItem mi in m_MovieItems)
             {
                 // Only a 1/25 frame rate counts as PAL. Any other rate counts toward NTSC.
                 if (mi.FrameRateNum == 1 && mi.FrameRateDen == 25)
-                    ptc++;
+                    palCount++;
                 else
-                    ntscc++;
+                    ntscCount++;
 
                 //Create ProgressItemList
                 ProgressBaseItem progressBaseItem = new ProgressBaseItem(mi, count);
@@ -138,7 +138,7 @@ namespace MovieShrinkBurn.Classes
             }
             // A tie also picks PAL. For example, 2 PAL and 2 NTSC movies give a PAL disc, and an
             // empty movie list also gives PAL.
-            if (ptc >= ntscc)
+            if (palCount >= ntscCount)
                 m_bIsPal = true;
 
             m_bIs1080 = profile.ProfileType == Profile.ProfileTypeEnum.Profile_NTSC_Blu_ray_1080;
