@@ -159,7 +159,7 @@ namespace MovieShrinkBurn
             {
                 e.Cancel = true;
                 log.Info("ProgressPage- MainWindow_Closing");
-                MovieShrinkBurnMessagebox.ShowMessage((Window)AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                MovieShrinkBurnMessagebox.ShowMessage(AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
                                                      Lang._("MovieShrinkBurn.ProgressPage.Message.IsInProcess.text", "A process is running. Please stop the process first."),
                                                      false);
             }
@@ -169,7 +169,7 @@ namespace MovieShrinkBurn
         {
             // Elapsed seconds since OnEntered stored the start time. For example, 7500 ms elapsed
             // gives 7.5 s.
-            double currTime = (double)((TimeManager.TimeMillis - m_StartProgressTime)) / 1000.0;
+            double currTime = (TimeManager.TimeMillis - m_StartProgressTime) / 1000.0;
             double remainingTime = 0.0;
             // Stays -1 for the first 5 seconds, so no percentage is shown in that time and the
             // remaining-time branch below never sees it.

@@ -278,7 +278,7 @@ namespace MovieShrinkBurn.Classes
             // release data
             // 
             foreach (VideoEncoderInput item in videoEncoderInputList)
-                ((Peru.BaseObject)item).Dispose();
+                item.Dispose();
             videoEncoderInputList = null;
 
 

@@ -34,7 +34,7 @@ namespace MovieShrinkBurn.Classes {
             // The drive handle is disposed only here, so it stays open until this object is
             // collected.
             if (m_TargetDrive != null) {
-                ((ADAVObject)m_TargetDrive).Dispose();
+                m_TargetDrive.Dispose();
             }
             m_TargetDrive = null;
         }
