@@ -228,12 +228,12 @@ namespace MovieShrinkBurn.Classes
         {
             if (!m_RunAbort)
             {
-                double progress0 = fProgress;
+                double progress = fProgress;
                 // Negative burn progress is clamped to 0 so the bar never goes backwards below
                 // empty.
-                if (progress0 < 0) progress0 = 0;
-                m_BurnProgressItem.Progress = progress0;
-                m_CompleteBurnProgress = progress0;
+                if (progress < 0) progress = 0;
+                m_BurnProgressItem.Progress = progress;
+                m_CompleteBurnProgress = progress;
 
                 // Must be set, since it is called without a null check. Returning false asks the
                 // encoder to stop.
