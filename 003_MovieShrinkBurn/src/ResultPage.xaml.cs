@@ -169,8 +169,8 @@ namespace MovieShrinkBurn
                     case Category.msb_Upload:
                         // A non-empty portaluploaderkey means the output went to a portal with no
                         // local folder; an empty key falls back to TargetUri.
-                        string test = AppInfo.Instance.MSBObject.Format.GetParamter("portaluploaderkey");
-                        if (test.Length > 0)
+                        string portalUploaderKey = AppInfo.Instance.MSBObject.Format.GetParamter("portaluploaderkey");
+                        if (portalUploaderKey.Length > 0)
                         {
                             openTargetFolder.Visibility = Visibility.Collapsed; 
                         }
