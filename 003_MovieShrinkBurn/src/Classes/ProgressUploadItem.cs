@@ -232,11 +232,11 @@ namespace MovieShrinkBurn.Classes
 
             // Example: 30 of 120 bytes sent gives 0.25. With encoding at 1.0, the row shows 0.5 +
             // 0.125 = 0.625. Result turns false once the user aborts.
-            portal.Callback += (sender, e2) =>
+            portal.Callback += (sender, e) =>
             {
-                (progress as UploadItem).SetUploadProgress((double)e2.Data.CurrentBytes / (double)e2.Data.TotalBytes);
+                (progress as UploadItem).SetUploadProgress((double)e.Data.CurrentBytes / (double)e.Data.TotalBytes);
 
-                e2.Result = !IsProgressAbort();
+                e.Result = !IsProgressAbort();
             };
 
 
@@ -275,11 +275,11 @@ namespace MovieShrinkBurn.Classes
             portal.SetParam(Param.ParamOAuthClientSecret, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
             portal.SetParam(Param.ParamOAuthParamCallbackURL, GlobalDefines.DAILYMOTION_CALLBACK_URI);
 
-            portal.Callback += (sender, e2) =>
+            portal.Callback += (sender, e) =>
             {
-                (progress as UploadItem).SetUploadProgress((double)e2.Data.CurrentBytes / (double)e2.Data.TotalBytes);
+                (progress as UploadItem).SetUploadProgress((double)e.Data.CurrentBytes / (double)e.Data.TotalBytes);
 
-                e2.Result = !IsProgressAbort();
+                e.Result = !IsProgressAbort();
             };
 
             bool bLoginSuccessful = false;
