@@ -98,7 +98,7 @@ namespace MovieShrinkBurn
             // The result page gets no Prev, so there is no link back into the progress page; its
             // Next returns here, where OnEnter resets the project.
             resultPage.Prev = null;
-            resultPage.Next = (Common.IWizardPage)this;
+            resultPage.Next = this;
 
             // The links are set before NextPage so that contentPage is already this page's Next
             // when the wizard moves on.
@@ -145,7 +145,7 @@ namespace MovieShrinkBurn
             progressPage.Prev = targetFolderPage;
             progressPage.Next = resultPage;
             resultPage.Prev = null;
-            resultPage.Next = (Common.IWizardPage)this;
+            resultPage.Next = this;
 
             // display next page
             AppInfo.Instance.Wizard.NextPage();
@@ -189,7 +189,7 @@ namespace MovieShrinkBurn
             progressPage.Prev = targetFolderPage;
             progressPage.Next = resultPage;
             resultPage.Prev = null;
-            resultPage.Next = (Common.IWizardPage)this;
+            resultPage.Next = this;
 
             // display next page
             AppInfo.Instance.Wizard.NextPage();
@@ -234,7 +234,7 @@ namespace MovieShrinkBurn
             progressPage.Prev = targetFolderPage;
             progressPage.Next = resultPage;
             resultPage.Prev = null;
-            resultPage.Next = (Common.IWizardPage)this;
+            resultPage.Next = this;
 
             // display next page
             AppInfo.Instance.Wizard.NextPage();
