@@ -182,8 +182,7 @@ namespace MovieShrinkBurn
         {
             log.Info("initializing movieshrinkburn crashhandler");
             string logFileName = CreateCrashlogFilenameForLibrary("movieshrinkburn.dll");
-            int result = MovieStudio.Interop.Moviestudio.Instance.OnInitCrashhandler(logFileName, "MovieShrinkBurnCS", "");
-            return result;
+            return MovieStudio.Interop.Moviestudio.Instance.OnInitCrashhandler(logFileName, "MovieShrinkBurnCS", "");
         }
         void initLangs()
         {

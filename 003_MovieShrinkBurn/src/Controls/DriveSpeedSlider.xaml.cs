@@ -296,8 +296,7 @@ namespace MovieShrinkBurn.Controls
                     // Create tick.
                     Classes.ValueConverter.DriveSpeedToDisplayConverter converter = new Classes.ValueConverter.DriveSpeedToDisplayConverter();
                     // The cast requires the converter to return a string when given only a value.
-                    object result = converter.Convert(currentSpeed, null, null, null);
-                    ContentPresenter tick = this.CreateTick((string)result);
+                    ContentPresenter tick = this.CreateTick((string)converter.Convert(currentSpeed, null, null, null));
                     // Initial opacities follow the same rule as UpdateSelectedTick: 1.0 for the
                     // selected index, 0.5 otherwise.
                     tick.SetValue(OpacityProperty, SelectedIndex == i ? 1.0 : 0.5);

@@ -95,8 +95,7 @@ namespace MovieShrinkBurn.Controls
         {
             // Containers must be MovieListBoxItem, because the drag code looks them up by that
             // type and sets their drag flags.
-            MovieListBoxItem item = new MovieListBoxItem();
-            return item;
+            return new MovieListBoxItem();
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
@@ -499,9 +498,7 @@ namespace MovieShrinkBurn.Controls
             if (uiElem == null) return null;
 
             // Get list item
-            MovieListBoxItem item = uiElem.FindAnchestor<MovieListBoxItem>(bReturnTopMost);
-
-            return item;
+            return uiElem.FindAnchestor<MovieListBoxItem>(bReturnTopMost);
         }
 
     }
