@@ -764,7 +764,7 @@ namespace MovieShrinkBurn
 						// handler. Adding handlers to the shared resource would make them pile up
 						// across fades.
 						Storyboard storyboard = ((Storyboard)this.Resources["showFunctionBackground"]).Clone();
-						storyboard.Completed += (EventHandler)delegate
+						storyboard.Completed += delegate
 							{
 								// After the fade, BaseBackground goes back to the default picture,
 								// so the layer under the next fade is always the default image.
