@@ -83,11 +83,11 @@ namespace MovieShrinkBurn
 
 
 
-			IWizardPage p = new MainPage();
+			IWizardPage mainPage = new MainPage();
 			AppInfo.Instance.Wizard = new DefaultWizard();
 
 			((DefaultWizard)AppInfo.Instance.Wizard).NavigationControl = new WizardNavigationControl();
-			AppInfo.Instance.Wizard.CurrentPage = p;
+			AppInfo.Instance.Wizard.CurrentPage = mainPage;
 			AppInfo.Instance.Wizard.AbortClick += new AbortClickHandler(Wizard_AbortClick);
 			AppInfo.Instance.Wizard.HelpClick += new HelpClickHandler(Wizard_HelpClick);
 
@@ -206,10 +206,10 @@ namespace MovieShrinkBurn
 				language = "en-us";
 			}
 
-            string str = MovieStudio.Interop.Moviestudio.Instance.LoadString(GlobalDefines.REG_CURRENT_LANGUAGE, language);
-			LangID2.Interop.LanguageID languageID = new LangID2.Interop.LanguageID(str);
-            MainWindow.log.Info("PoApp setting the current language to " + str);
-			Ash_Lang2.AshLangManager.CurrentLanguage = new LangID2.Interop.LanguageID(str);
+            string storedLanguage = MovieStudio.Interop.Moviestudio.Instance.LoadString(GlobalDefines.REG_CURRENT_LANGUAGE, language);
+			LangID2.Interop.LanguageID languageID = new LangID2.Interop.LanguageID(storedLanguage);
+            MainWindow.log.Info("PoApp setting the current language to " + storedLanguage);
+			Ash_Lang2.AshLangManager.CurrentLanguage = new LangID2.Interop.LanguageID(storedLanguage);
 			Ash_Inet.Ash_Inet2.ainet_SetProductLang(languageID.FullID);
 		}
 
