@@ -65,8 +65,6 @@ namespace MovieShrinkBurn
         /// </summary>
         public bool CanLeavePage(bool nextPage)
         {
-            bool bResult = true;
-
             if (nextPage)
             {
                 if (m_SelectedFormat == null)
@@ -102,7 +100,7 @@ namespace MovieShrinkBurn
                 }
             }
 
-            return bResult;
+            return true;
         }
 
         /// <summary>
@@ -120,11 +118,8 @@ namespace MovieShrinkBurn
             portal.SetParam(Portal.Types.Param.ParamOAuthClientID, GlobalDefines.YOUTUBE_CLIENT_ID);
             portal.SetParam(Portal.Types.Param.ParamOAuthClientSecret, GlobalDefines.YOUTUBE_CLIENT_SECRET);
             portal.SetParam(Portal.Types.Param.ParamOAuthParamCallbackURL, GlobalDefines.YOUTUBE_CALLBACK_URI);
-            bool bRetCode = false;
 
-            bRetCode = portal.Login(IntPtr.Zero);
-
-            return bRetCode;
+            return portal.Login(IntPtr.Zero);
         }
 
         private bool loginDailymotion()
@@ -136,11 +131,8 @@ namespace MovieShrinkBurn
             portal.SetParam(Portal.Types.Param.ParamOAuthClientID, GlobalDefines.DAILYMOTION_CLIENT_ID);
             portal.SetParam(Portal.Types.Param.ParamOAuthClientSecret, GlobalDefines.DAILYMOTION_CLIENT_SECRET);
             portal.SetParam(Portal.Types.Param.ParamOAuthParamCallbackURL, GlobalDefines.DAILYMOTION_CALLBACK_URI);
-            bool bRetCode = false;
 
-            bRetCode = portal.Login(IntPtr.Zero);
-
-            return bRetCode;
+            return portal.Login(IntPtr.Zero);
         }
 
         public string HelpTopic
