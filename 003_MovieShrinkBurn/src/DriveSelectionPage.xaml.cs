@@ -425,7 +425,7 @@ namespace MovieShrinkBurn
                 // drive is selected and its speed list is non-empty.
                 if (saveProjectToFolder.IsChecked == false)
                 {
-                    m_burningData.SelectedWriteSpeed = (double)m_SelectedDrive.WriteSpeeds[m_SelectedDrive.SelectedDriveSpeedIndex];
+                    m_burningData.SelectedWriteSpeed = m_SelectedDrive.WriteSpeeds[m_SelectedDrive.SelectedDriveSpeedIndex];
                     log.Info("SelectedWriteSpeed: " + m_burningData.SelectedWriteSpeed);
                 } 
 

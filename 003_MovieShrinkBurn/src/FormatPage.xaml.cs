@@ -70,7 +70,7 @@ namespace MovieShrinkBurn
                 if (m_SelectedFormat == null)
                 {
                     FormatPage.log.Info("NoFormatSelected");
-                    MovieShrinkBurnMessagebox.ShowMessage((Window)AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"), Lang._("MovieShrinkBurn.FormatPage.Message.NoFormatSelected", "Please select a format."), false);
+                    MovieShrinkBurnMessagebox.ShowMessage(AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"), Lang._("MovieShrinkBurn.FormatPage.Message.NoFormatSelected", "Please select a format."), false);
                     return false;
                 }
 
@@ -81,7 +81,7 @@ namespace MovieShrinkBurn
                     if (selectedProfile == null)
                     {
                         FormatPage.log.Info("NoFormatSelected");
-                        MovieShrinkBurnMessagebox.ShowMessage((Window)AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"), Lang._("MovieShrinkBurn.ProfilePage.Message.NoFormatSelected", "Please select a profile."), false);
+                        MovieShrinkBurnMessagebox.ShowMessage(AppInfo.Instance.MainWindow, Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"), Lang._("MovieShrinkBurn.ProfilePage.Message.NoFormatSelected", "Please select a profile."), false);
                         return false;
                     }
                 }
