@@ -20,7 +20,7 @@ namespace MovieShrinkBurn.Controls.Dialog {
 
             this.Owner = owner;
 
-            this.CanClose += new BaseDialogCanCloseHandler(EnterFolderNameDialog_CanClose);
+            this.CanClose += new BaseDialogCanCloseHandler(EnterTextDialog_CanClose);
 
             this.TitleLabel.Content = windowTitle;
             this.InputLabel.Content = inputBoxLabel;
@@ -32,7 +32,7 @@ namespace MovieShrinkBurn.Controls.Dialog {
         /// Cancel always closes; OK closes only when there is no validator or the validator accepts
         /// the text.
         /// </summary>
-        private bool EnterFolderNameDialog_CanClose(bool bIsAborted) {
+        private bool EnterTextDialog_CanClose(bool bIsAborted) {
             if(bIsAborted == true) {
                 return true;
             }
