@@ -70,13 +70,13 @@ namespace MovieShrinkBurn.Controls.Dialog {
 
         ~BaseDialog() {
             if(this.m_okButton != null) {
-                this.m_okButton.Click -= new RoutedEventHandler(m_okButton_MouseButtonUp);
+                this.m_okButton.Click -= new RoutedEventHandler(m_okButton_Click);
             }
 
             this.m_okButton = null;
 
             if(this.m_cancelButton != null) {
-                this.m_cancelButton.Click -= new RoutedEventHandler(m_cancelButton_MouseButtonUp);
+                this.m_cancelButton.Click -= new RoutedEventHandler(m_cancelButton_Click);
             }
 
             this.m_cancelButton = null;
@@ -185,13 +185,13 @@ namespace MovieShrinkBurn.Controls.Dialog {
             }
 
             if(this.m_okButton != null) {
-                this.m_okButton.Click -= new RoutedEventHandler(m_okButton_MouseButtonUp);
+                this.m_okButton.Click -= new RoutedEventHandler(m_okButton_Click);
             }
 
             this.m_okButton = this.Template.FindName("PART_OKButton", this) as Button;
 
             if(this.m_okButton != null) {
-                this.m_okButton.Click += new RoutedEventHandler(m_okButton_MouseButtonUp);
+                this.m_okButton.Click += new RoutedEventHandler(m_okButton_Click);
 
                 // ShowOkButton controls both visibility and enabled state, so a hidden OK cannot
                 // be triggered through IsDefault.
@@ -209,13 +209,13 @@ namespace MovieShrinkBurn.Controls.Dialog {
             }
 
             if(this.m_cancelButton != null) {
-                this.m_cancelButton.Click -= new RoutedEventHandler(m_cancelButton_MouseButtonUp);
+                this.m_cancelButton.Click -= new RoutedEventHandler(m_cancelButton_Click);
             }
 
             this.m_cancelButton = this.Template.FindName("PART_CancelButton", this) as Button;
 
             if(this.m_cancelButton != null) {
-                this.m_cancelButton.Click += new RoutedEventHandler(m_cancelButton_MouseButtonUp);
+                this.m_cancelButton.Click += new RoutedEventHandler(m_cancelButton_Click);
 
                 var bindingVisibility = new System.Windows.Data.Binding("ShowAbortButton");
                 bindingVisibility.Source = this;
@@ -235,7 +235,7 @@ namespace MovieShrinkBurn.Controls.Dialog {
         }
 
 
-        protected virtual void m_okButton_MouseButtonUp(object sender, RoutedEventArgs e) {
+        protected virtual void m_okButton_Click(object sender, RoutedEventArgs e) {
             // Any subscriber that returns false keeps the dialog open, whatever the others return.
             if(m_dlgCanClosHandler != null && Array.Exists(m_dlgCanClosHandler.GetInvocationList(), handler => ((BaseDialogCanCloseHandler)handler)(false) == false)) {
                 return;
@@ -246,7 +246,7 @@ namespace MovieShrinkBurn.Controls.Dialog {
             this.Result = true;
         }
 
-        protected virtual void m_cancelButton_MouseButtonUp(object sender, RoutedEventArgs e) {
+        protected virtual void m_cancelButton_Click(object sender, RoutedEventArgs e) {
             if(m_dlgCanClosHandler != null && Array.Exists(m_dlgCanClosHandler.GetInvocationList(), handler => ((BaseDialogCanCloseHandler)handler)(true) == false)) {
                 return;
             }
