@@ -251,8 +251,8 @@ namespace MovieShrinkBurn
             {
                 /////////////////////////
                 // get the relative path
-                string strressult = inputFolderNameDlg.InputText;
-                Peru.Uri newFolderRelativeUri = utils.GetRelativePeruUriFromString(strressult, true);
+                string strResult = inputFolderNameDlg.InputText;
+                Peru.Uri newFolderRelativeUri = utils.GetRelativePeruUriFromString(strResult, true);
                 if (newFolderRelativeUri != null)
                 {
                     ///////////////////////////////////////
@@ -264,9 +264,9 @@ namespace MovieShrinkBurn
                         newFolderAbsoluteUri = new Peru.Uri(m_TargetUri, newFolderRelativeUri);
                         if (newFolderAbsoluteUri != null)
                         {
-                            // The native path is kept in strressult so that both the log line and
+                            // The native path is kept in strResult so that both the log line and
                             // the failure message show the full path instead of the typed text.
-                            strressult = Peru.Pathes.UriToNativePath(newFolderAbsoluteUri);
+                            strResult = Peru.Pathes.UriToNativePath(newFolderAbsoluteUri);
 
                             Peru.System.CreateFolder(newFolderAbsoluteUri, false);
 
@@ -290,7 +290,7 @@ namespace MovieShrinkBurn
                     catch (Exception ex)
                     {
                         log.Info("MovieShrinkBurn.TargetFolderPage.CreateFolderButton_Click: Create folder failed\n" + 
-                            "-> " + strressult + "\n" +
+                            "-> " + strResult + "\n" +
                             "-> Exception-Type: " + ex.GetType().ToString() + "\n" + 
                             "-> Message: " + ex.Message);
                     }
@@ -308,7 +308,7 @@ namespace MovieShrinkBurn
 
                         string sText = Ash_Lang2.Interop.Lang._("MovieShrinkBurn.TargetFolderPage.Message.FolderNotCreated",
                             "Could not create the folder '%FOLDER%'. Do you have the permission to create folders at the selected location?");
-                        sText = sText.Replace("%FOLDER%", strressult);
+                        sText = sText.Replace("%FOLDER%", strResult);
                         
                         MovieShrinkBurnMessagebox.ShowMessage(AppInfo.Instance.MainWindow,
                             Ash_Lang2.Interop.Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
