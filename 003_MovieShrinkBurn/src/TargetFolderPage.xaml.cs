@@ -174,8 +174,6 @@ namespace MovieShrinkBurn
         /// </summary>
         private void loadDefaultFolder()
         {
-            Peru.Uri targetUri = null;
-
             ///////////////////////
             // get default folders
             Peru.Uri defaultFolder = null;
@@ -199,14 +197,12 @@ namespace MovieShrinkBurn
             // Enabled before SelectFolder, so the selection event it raises sets m_TargetUri and
             // the text box.
             m_bDoUpdateProjectFolderOnSelect = true;
-            
-            targetUri = defaultFolder;
 
             // A failed selection is only logged. The page stays open, with no target set until the
             // user picks one.
             try
             {
-                m_FolderTreeControl.SelectFolder(targetUri);
+                m_FolderTreeControl.SelectFolder(defaultFolder);
 
             }
             catch (Exception e)
