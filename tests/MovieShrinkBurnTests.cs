@@ -85,8 +85,6 @@ namespace Tests
             AdavHandler.Instance.UpdateDrives();
         }
 
-        // --- jobs ---
-
         [Fact]
         public void AddFolder_FindsTheMoviesInItsSubfolders()
         {
@@ -118,8 +116,6 @@ namespace Tests
             AdavHandler.CheckWritableDisc(blurayDrive, AdavHandler.GetBurnBlurayTypes(), out mustErase);
             Assert.True(mustErase);
         }
-
-        // --- rules and error paths ---
 
         [Fact]
         public void AddFolder_SkipsDollarNamesAndBluRayStreamsAndTakesAFileNamedDirectly()
