@@ -65,7 +65,7 @@ namespace MovieStudio.Interop.ThemeXml
 
         public Peru.Uri ThemeURI { get { return Peru.Pathes.NativePathToUri(m_File); } }
 
-        internal uint BackgroundColor { get { return Color("background", 0xFF000000); } }
+        internal uint BackgroundColor { get { return Color("background", Video.VideoPicture.Black); } }
 
         internal uint SlotColor { get { return Color("slot", 0xFF808080); } }
 
