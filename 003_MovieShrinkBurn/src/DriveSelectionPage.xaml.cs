@@ -85,8 +85,8 @@ namespace MovieShrinkBurn
                     log.Info("NoFolderSelected");
                     MovieShrinkBurnMessagebox.ShowMessage(
                         AppInfo.Instance.MainWindow,
-                        @Lang._("MovieShrinkBurn.DriveSelectionPage.Caption.NoFolderSelected", "Please select a folder"),
-                        @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoFolderSelected", "Please select a target folder for your disc."),
+                        Lang._("MovieShrinkBurn.DriveSelectionPage.Caption.NoFolderSelected", "Please select a folder"),
+                        Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoFolderSelected", "Please select a target folder for your disc."),
                         false
                     );
 
@@ -104,8 +104,8 @@ namespace MovieShrinkBurn
                     log.Info("NoWritableFolderSelected");
                     MovieShrinkBurnMessagebox.ShowMessage(
                         AppInfo.Instance.MainWindow,
-                        @Lang._("MovieShrinkBurn.DriveSelectionPage.Caption.NoWritableFolderSelected", "Please select a writable folder"),
-                        @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoWritableFolderSelected", "The selected folder is not writable. Please select a folder with proper access rights."),
+                        Lang._("MovieShrinkBurn.DriveSelectionPage.Caption.NoWritableFolderSelected", "Please select a writable folder"),
+                        Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoWritableFolderSelected", "The selected folder is not writable. Please select a folder with proper access rights."),
                         false
                     );
 
@@ -121,8 +121,8 @@ namespace MovieShrinkBurn
                 log.Info("NoSelectedDrive");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoSelectedDrive", "No drive selected. Please select a drive."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.NoSelectedDrive", "No drive selected. Please select a drive."),
                     false
                 );
                 return false;
@@ -135,8 +135,8 @@ namespace MovieShrinkBurn
                 log.Info("DriveIsLoading");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsLoading", "The selected drive is currently loading. Please wait until this process is completed."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsLoading", "The selected drive is currently loading. Please wait until this process is completed."),
                     false
                 );
                 return false;
@@ -147,8 +147,8 @@ namespace MovieShrinkBurn
                 log.Info("DriveIsEmpty");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsEmpty", "The drive is empty. Please insert a disc."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsEmpty", "The drive is empty. Please insert a disc."),
                     false
                 );
                 return false;
@@ -159,8 +159,8 @@ namespace MovieShrinkBurn
                 log.Info("InvalidDrive");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.InvalidDrive", "Please insert a valid disc."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.InvalidDrive", "Please insert a valid disc."),
                     false
                 );
                 return false;
@@ -173,8 +173,8 @@ namespace MovieShrinkBurn
                 log.Info("WriteSpeedNotLoaded");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.WriteSpeedNotLoaded", "The write speeds of the selected drive could not be loaded. Please try again."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.WriteSpeedNotLoaded", "The write speeds of the selected drive could not be loaded. Please try again."),
                     false
                 );
                 return false;
@@ -189,8 +189,8 @@ namespace MovieShrinkBurn
                 log.Info("DiscNotWritable");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DiscNotWritable", "The disc is not writable. Please insert a writable disc."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DiscNotWritable", "The disc is not writable. Please insert a writable disc."),
                     false
                 );
                 return false;
@@ -496,8 +496,8 @@ namespace MovieShrinkBurn
                 log.Info("DriveIsLoading");
                 MovieShrinkBurnMessagebox.ShowMessage(
                     AppInfo.Instance.MainWindow,
-                    @Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
-                    @Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsLoading", "The selected drive is currently loading. Please wait until this process is completed."),
+                    Lang._("MovieShrinkBurn.MessageDialog.Caption.Information", "Information"),
+                    Lang._("MovieShrinkBurn.DriveSelectionPage.Message.DriveIsLoading", "The selected drive is currently loading. Please wait until this process is completed."),
                     false
                 );
             }

@@ -114,7 +114,7 @@ namespace MovieShrinkBurn.Classes
                 // the remainder, so 3 pages.
                 int iMenuPages = m_MovieItems.Count / 3; //so gesehen im Menu pro Menupage drei Videos
                 if (m_MovieItems.Count % 3 != 0) iMenuPages++;
-                string sMenuPageNumberText = Ash_Lang2.Interop.Lang.@_("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem", "Menu page %NUMBER%");
+                string sMenuPageNumberText = Ash_Lang2.Interop.Lang._("MovieShrinkBurn.ProgressBurnDVD.MenuThemeItem", "Menu page %NUMBER%");
                 for (int i = 1; i <= iMenuPages; i++)
                 {
                     string sThisMenuPageNumberText = sMenuPageNumberText;
@@ -128,7 +128,7 @@ namespace MovieShrinkBurn.Classes
             }
 
             //MuxingItem:
-            m_muxingItem = new ProgressBaseItem(null, Ash_Lang2.Interop.Lang.@_("MovieShrinkBurn.ProgressBurnDVD.CreateDVDStructures", "Creating DVD Structures"), iOverallMovieItems);
+            m_muxingItem = new ProgressBaseItem(null, Ash_Lang2.Interop.Lang._("MovieShrinkBurn.ProgressBurnDVD.CreateDVDStructures", "Creating DVD Structures"), iOverallMovieItems);
             m_ProgressList.Add(m_muxingItem);
             iOverallMovieItems++;
 

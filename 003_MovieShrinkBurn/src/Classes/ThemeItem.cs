@@ -24,7 +24,7 @@ namespace MovieShrinkBurn.Classes
 
       // The translation is looked up once here. Later reads of TranslatedText return this stored
       // text.
-      m_TranslatedText = Lang.@_(m_TextId, m_TextOriginal);
+      m_TranslatedText = Lang._(m_TextId, m_TextOriginal);
     }
 
     public string TextID { get { return m_TextId; } }

@@ -57,7 +57,7 @@ namespace MovieShrinkBurn.Classes.Adav
         {
             // The disc title and the menu title start from the same localized default and can then
             // be edited separately.
-            m_sDiscTitle = Ash_Lang2.Interop.Lang.@_("MovieShrinkBurn.Adav.BurningData.DefaultDiscTitle", "My Disc");
+            m_sDiscTitle = Ash_Lang2.Interop.Lang._("MovieShrinkBurn.Adav.BurningData.DefaultDiscTitle", "My Disc");
             m_sDiscTitleMenu = m_sDiscTitle;
 
             string sLastTextID = utils.GetRegistryStringValue(GlobalDefines.REG_LASTMENUTHEMEN_TEXTID, "");
